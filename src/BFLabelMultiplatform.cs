@@ -1,0 +1,36 @@
+using UnityEngine;
+
+public class BFLabelMultiplatform : MonoBehaviour
+{
+	public string	itsLabelDefault;
+	public string	itsLabelAndroid;
+	public string	itsLabelIOS;
+	public string	itsLabelWeb;
+
+	string ControlText
+	{
+		get
+		{
+			return this.GetComponent<UILabel>().text;
+		}
+		set
+		{
+			this.GetComponent<UILabel>().text = value;
+		}
+	}
+
+	void SetString ( string theString )
+	{
+		if ( string.IsNullOrEmpty(theString))
+		{
+			ControlText = this.itsLabelDefault;
+		}	
+		else
+			ControlText = theString;
+	}
+	
+	void OnEnable()
+	{
+		SetString (itsLabelAndroid);
+	}
+}

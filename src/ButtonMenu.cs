@@ -1,0 +1,12 @@
+using UnityEngine;
+
+public class ButtonMenu : MonoBehaviour
+{
+	/// <summary>
+	/// Empty handler.
+	/// </summary>
+	public void OnClick()
+	{
+
+	}
+}
