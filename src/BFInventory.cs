@@ -410,20 +410,7 @@ public class BFInventory : KGFObject
 		string key = "YOUR_GOOGLE_PLAY_PUBLIC_KEY";
 		GoogleIAB.init(key);
 		
-		List<string> itemIDs = new List<string>();
-		foreach (InventoryItem item in itsItems)
-		{
-			if ( !item.itsCheckIfBought ) continue;
-			itemIDs.Add(item.itsShopID);
-		}
-		if (itemIDs.Count > 0)
-		{
-			GoogleIAB.queryInventory(itemIDs.ToArray());
-		}
-		else
-		{
-			itsGoolgePurchaseList = new List<GooglePurchase>();
-		}
+		Restore();
 	}
 
 	void GoogleIABManager_queryInventorySucceededEvent ( List<GooglePurchase> thePurchaseList, List<GoogleSkuInfo> theProductInfos )
@@ -819,6 +806,20 @@ public class BFInventory : KGFObject
 	
 	public void Restore()
 	{
+		List<string> itemIDs = new List<string>();
+		foreach (InventoryItem item in itsItems)
+		{
+			if ( !item.itsCheckIfBought ) continue;
+			itemIDs.Add(item.itsShopID);
+		}
+		if (itemIDs.Count > 0)
+		{
+			GoogleIAB.queryInventory(itemIDs.ToArray());
+		}
+		else
+		{
+			itsGoolgePurchaseList = new List<GooglePurchase>();
+		}
 	}
 
 	public bool GetIsItemDisplayed(string itsID)
@@ -826,13 +827,13 @@ public class BFInventory : KGFObject
 		InventoryItem item = GetItem(itsID);
 		if (item != null)
 		{
-			if (item.itsDisplayInRunArcadeMode)
+			if (!item.itsDisplayInRunArcadeMode)
 			{
 				if (BFGameController.GetArcadeMode() && BFGameController.itsArcadeModeType == BFLevel.ArcadeModeType.Run)
 				{
-					return true;
+					return false;
 				}
-				return false;
+				return true;
 			}
 			return true;
 		}

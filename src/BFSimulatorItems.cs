@@ -402,7 +402,7 @@ public class BFSimulatorItems : KGFObject
 
 			// Tile-distributed items were placed by the first pass; this pass only spreads the
 			// other kinds randomly.
-			if (aItem.itsDistributeType != BFWorld.RandomItem.DistributeType.Tile)
+			if (aItem.itsDistributeType == BFWorld.RandomItem.DistributeType.Tile)
 			{
 				continue;
 			}

@@ -241,6 +241,7 @@ public class KGFSoundManager : KGFObject
 
                 asource.itsID = theID;
                 asource.itsType = theType;
+                asource.SetMaxVolume(itsVolumes[(int)theType]);
                 asource.Play(clip, theLoop);
                 KGFDebug.Log("PLAY NEW:" + theID);
             }
