@@ -538,7 +538,7 @@ public class BFGUI : KGFObject
             {
                 BFSimulator aSimulator = KGFAccessor.GetObject<BFSimulator>();
                 itsModeFast = !itsModeFast;
-                aSimulator.SetModeCharacter(itsModeFast ? BFSimulator.MovementType.Running : BFSimulator.MovementType.Walking);
+                aSimulator.SetModeCharacter(itsModeFast ? BFSimulator.MovementType.Run : BFSimulator.MovementType.Walk);
             }
         }
     }

@@ -937,11 +937,11 @@ public class BFSimulator : KGFObject
     }
     if (nullable.HasValue)
     {
-      // The target lane is accepted only when the global sideways rule allows it. "None" is
-      // treated as allowing every lane here.
+      // The target lane is accepted only when the global sideways rule allows it. "All" allows
+      // every lane here.
       if (((nullable.GetValueOrDefault() == BFSimulator.SideWayType.Left) && nullable.HasValue))
       {
-          if ((BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.None) ||
+          if ((BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.All) ||
             (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.Left)  ||
             (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.LeftMiddle))
           {
@@ -951,7 +951,7 @@ public class BFSimulator : KGFObject
       }
       if (((nullable.GetValueOrDefault() == BFSimulator.SideWayType.Middle) && nullable.HasValue))
       {
-        if ((BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.None)   ||
+        if ((BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.All)   ||
           (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.Middle) ||
           (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.LeftMiddle) ||
           (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.MiddleRight))
@@ -962,7 +962,7 @@ public class BFSimulator : KGFObject
       }
       if (((nullable.GetValueOrDefault() == BFSimulator.SideWayType.Right) && nullable.HasValue))
       {
-        if ((BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.None)  ||
+        if ((BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.All)  ||
             (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.Right) ||
             (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.MiddleRight))
         {
@@ -1248,11 +1248,6 @@ public class BFSimulator : KGFObject
 			if (this.itsDeferedSlide)
 			{
 				this.itsCharacter.Roll();
-			}
-			else
-			{
-				this.Die(-1f, false);
-				flag2 = true;
 			}
 			this.itsDeferedSlide = false;
 		}
