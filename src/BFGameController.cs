@@ -44,7 +44,7 @@ public class BFGameController : KGFObject
     /// <summary>
     /// Even, as the random level needs it; long enough to count as endless.
     /// </summary>
-    public int itsArcadeModeTileCount = 1000;
+    public int itsArcadeModeTileCount = 200;
     public int itsArcadeModeTilesPerLevel = 10;
 
     private BFWorld itsWorld;

@@ -1,0 +1,25 @@
+using System;
+
+// The start program: `editor LEVELFILE` opens the level editor scene, anything else the main scene.
+// Commands are read from standard input, one a line, until the session ends or input runs out.
+public static class Program
+{
+	public static void Main(string[] theArgs)
+	{
+		Func<string, bool> aExecute;
+		if (theArgs.Length >= 2 && theArgs[0] == "editor")
+		{
+			aExecute = new EditorSession(Console.Out, theArgs[1]).Execute;
+		}
+		else
+		{
+			aExecute = new GameSession(Console.Out).Execute;
+		}
+		string aLine;
+		while ((aLine = Console.ReadLine()) != null)
+		{
+			if (!aExecute(aLine))
+				break;
+		}
+	}
+}
