@@ -5,7 +5,7 @@ using System.IO;
 using UnityEngine;
 
 // The level editor scene built in code: a world's tile prefabs plus the unknown tile, the editor displays, the editor
-// camera and BFEditor joining them. Typed commands: knob, tile, start, save, screen, quit.
+// camera and BFEditor joining them. Typed commands: knob, tile, start, mouse, button, axis, wait, save, screen, quit.
 public class EditorSession
 {
 	private TextWriter itsOut;
@@ -115,6 +115,19 @@ public class EditorSession
 			case "start":
 				itsEditor.itsDisplayStartIndicator.ChangeStartPoint(Coords(aParts));
 				break;
+			case "mouse":
+				Frame.Mouse(new Vector3(float.Parse(aParts[1], CultureInfo.InvariantCulture), float.Parse(aParts[2], CultureInfo.InvariantCulture), 0f));
+				break;
+			case "button":
+				Frame.MouseButton(int.Parse(aParts[1]), aParts[2] == "down");
+				break;
+			case "axis":
+				Frame.Axis(string.Join(" ", aParts, 1, aParts.Length - 2), float.Parse(aParts[aParts.Length - 1], CultureInfo.InvariantCulture));
+				break;
+			case "wait":
+				for (int i = (int)Math.Round(double.Parse(aParts[1], CultureInfo.InvariantCulture) * 60); i > 1; i--)
+					Frame.Step();
+				break;
 			case "save":
 				File.WriteAllText(itsLevelFile, itsEditor.Save());
 				itsOut.WriteLine("saved " + itsLevelFile);
@@ -221,5 +234,7 @@ public class EditorSession
 		itsOut.WriteLine("enemy icons: " + (anIcons.Count == 0 ? "-" : string.Join(", ", anIcons.ToArray())));
 		BFLevel.LevelCoords aStart = itsEditor.itsDisplayStartIndicator.GetStartPoint();
 		itsOut.WriteLine("start: " + aStart.x + "," + aStart.y);
+		Camera aCamera = Camera.main;
+		itsOut.WriteLine(string.Format(CultureInfo.InvariantCulture, "camera: {0:0.##},{1:0.##} size {2:0.##}", aCamera.transform.position.x, aCamera.transform.position.z, aCamera.orthographicSize));
 	}
 }

@@ -21,6 +21,7 @@ public static class MainScene
 		GameObject aCamera = Top(aTop, "MainCamera");
 		aCamera.AddComponent<Camera>();
 		aCamera.AddComponent<KGFOrbitCam>();
+		aCamera.AddComponent<CameraPerformance>();
 		aController.itsOrbitCamSettingsDefault = Add<KGFOrbitCamSettings>(aCamera, "OrbitCamSettingsDefault");
 		aController.itsOrbitCamSettingsCombatNear = Add<KGFOrbitCamSettings>(aCamera, "OrbitCamSettingsCombatNear");
 		aController.itsOrbitCamSettingsCombatFar = Add<KGFOrbitCamSettings>(aCamera, "OrbitCamSettingsCombatFar");
@@ -221,7 +222,7 @@ public static class MainScene
 		BFGUISavepoint aSavepoint = aSave.AddComponent<BFGUISavepoint>();
 		Label(aSave, "LabelQuestion", "SAVE YOUR PROGRESS HERE? PRICE IN COINS:");
 		aSavepoint.itsLabelPrice = Label(aSave, "LabelPrice", "0");
-		Button<ButtonSaveYes>(aSave, "SAVE");
+		aSavepoint.itsButtonYes = Button<ButtonSaveYes>(aSave, "SAVE").gameObject;
 		Button<ButtonSaveNo>(aSave, "NO");
 		Button<ButtonSaveInventory>(aSave, "GET COINS");
 

@@ -1,6 +1,6 @@
 using System;
 
-// The start program: `editor LEVELFILE` opens the level editor scene, anything else the main scene.
+// The start program: `editor LEVELFILE` opens the level editor scene, `tools` the developer tools scene, anything else the main scene.
 // Commands are read from standard input, one a line, until the session ends or input runs out.
 public static class Program
 {
@@ -10,6 +10,10 @@ public static class Program
 		if (theArgs.Length >= 2 && theArgs[0] == "editor")
 		{
 			aExecute = new EditorSession(Console.Out, theArgs[1]).Execute;
+		}
+		else if (theArgs.Length >= 1 && theArgs[0] == "tools")
+		{
+			aExecute = new ToolsSession(Console.Out).Execute;
 		}
 		else
 		{

@@ -58,6 +58,11 @@ public static class WorldScene
 		aPursuer.itsPlayerSpine = aSpine;
 		aPursuer.itsMainCharMaterial = aCharacter.GetComponentsInChildren<Renderer>(true)[0].sharedMaterial;
 		aSimulator.itsTransformEnemy = aPursuer.transform;
+		// the pursuer's growl, a 3D sound that follows the effects volume
+		AudioSource aGrowl = Go(aPursuer.gameObject, "Growl").AddComponent<AudioSource>();
+		aGrowl.volume = 0.6f;
+		aGrowl.loop = true;
+		aGrowl.gameObject.AddComponent<KGFSound3D>().itsType = KGFSoundManager.KGFAudioType.SFX;
 
 		rotate aRotator = Top(aTop, "DeathRotator").AddComponent<rotate>();
 		aRotator.itsRotation = new Vector3(0f, 360f, 0f);
@@ -74,7 +79,7 @@ public static class WorldScene
 		aSimulator.itsSimulatorEnemies = anEnemies;
 
 		// the sprite-sheet effect of a landed hit, the same for every weapon
-		BFSpriteAnimator aHitEffect = Go(aStore, "HitEffect").AddComponent<BFSpriteAnimator>();
+		BFSpriteAnimator aHitEffect = Top(aTop, "HitEffect").AddComponent<BFSpriteAnimator>();
 		aHitEffect.itsPlane = Go(aHitEffect.gameObject, "Plane");
 		aHitEffect.itsPlane.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Particles/Additive"));
 		aHitEffect.itsDuration = 0.5f;
@@ -113,6 +118,7 @@ public static class WorldScene
 		aWorld.itsFogColor = Color.Lerp(Color.gray, Color.black, theIndex / 4f);
 		aWorld.itsFogDensity = 0.01f + 0.005f * theIndex;
 		aWorld.itsSkyBox = Go(aWorld.gameObject, "SkyBox").AddComponent<KGFSkyBox>();
+		aWorld.itsSkyBox.gameObject.SetActive(false);
 		aWorld.itsSkyBoxMaterial = new Material(Shader.Find("Skybox/World" + theIndex));
 		aWorld.itsGOAttachToCharacterNotJump = Effect(aWorld.gameObject, "WorldParticles");
 		aWorld.itsItems = new BFWorld.RandomItem[] { RandomItem("coin", 2f, BFWorld.RandomItem.DistributeType.Tile),

@@ -493,6 +493,15 @@ public class BFCharacter : KGFObject, IBFCharacterAnimation
 		return itsLongRangeDestination;
 	}
 
+	/// <summary>
+	/// Plays the effect of theWeapon, whose hit landed, where projectiles hit the runner.
+	/// </summary>
+	public void ShowHitEffect(BFWeapon theWeapon)
+	{
+		theWeapon.itsEffect.transform.position = itsLongRangeDestination.position;
+		theWeapon.itsEffect.Play();
+	}
+
 	public string Serialize()
 	{
 		return string.Format("{0};{1}", itsHealthMax, itsStaminaMax);

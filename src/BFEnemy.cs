@@ -224,6 +224,15 @@ public class BFEnemy : MonoBehaviour, IBFCharacterAnimation
 		return itsWeapon;
 	}
 
+	/// <summary>
+	/// Plays the effect of theWeapon, whose hit landed, where projectiles hit this enemy.
+	/// </summary>
+	public void ShowHitEffect(BFWeapon theWeapon)
+	{
+		theWeapon.itsEffect.transform.position = itsLongRangeDestination.position;
+		theWeapon.itsEffect.Play();
+	}
+
 	public Transform GetLongRangeDestination()
 	{
 		return itsLongRangeDestination;

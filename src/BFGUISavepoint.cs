@@ -1,11 +1,13 @@
 using UnityEngine;
 
 /// <summary>
-/// Save question screen; shows the price of the save point that was reached.
+/// Save question screen; shows the price of the save point that was reached, and the yes button
+/// only when the coins cover it.
 /// </summary>
 public class BFGUISavepoint : KGFObject
 {
 	public UILabel itsLabelPrice;
+	public GameObject itsButtonYes;
 	public int itsMoneyNeeded;
 
 	void OnEnable ()
@@ -16,5 +18,6 @@ public class BFGUISavepoint : KGFObject
 			itsMoneyNeeded = BFSavePoint.itsSavePointCurrent.GetPrice();
 		}
 		itsLabelPrice.text = "" + itsMoneyNeeded;
+		itsButtonYes.SetActive(KGFAccessor.GetObject<BFInventory>().GetCoins() >= itsMoneyNeeded);
 	}
 }

@@ -219,7 +219,7 @@ public class BFGameController : KGFObject
 
     public void IntroFinished()
     {
-        SetGameMode(GameMode.Map);
+        StartCoroutine(ShowMap());
     }
 
     /// <summary>
@@ -325,6 +325,12 @@ public class BFGameController : KGFObject
             return;
         }
         SetGameMode(GameMode.Dying);
+        if (theFollower)
+        {
+            EnemyFollower aFollower = KGFAccessor.GetObject<EnemyFollower>();
+            aFollower.Arise();
+            aFollower.Attack();
+        }
         StartCoroutine(ShowDeathScreen());
     }
 
@@ -340,6 +346,7 @@ public class BFGameController : KGFObject
     public void Reanimate()
     {
         KGFAccessor.GetObject<BFSimulator>().ResetToLastTileStart();
+        ResetPursuer();
         UpdateCamera();
         SetGameMode(GameMode.PreIngameCountdown);
     }
@@ -389,7 +396,18 @@ public class BFGameController : KGFObject
         BFSavePoint.itsWorldSavePointsBefore = 0;
         itsSavePointUsed = false;
         KGFAccessor.GetObject<BFSerializer>().SaveStory();
+        StartCoroutine(ShowMap());
+    }
+
+    /// <summary>
+    /// No loading screen comes before the map here, so its end is raised for the map to animate its
+    /// path to the current point once the GUI has shown it.
+    /// </summary>
+    private IEnumerator ShowMap()
+    {
         SetGameMode(GameMode.Map);
+        yield return new WaitForEndOfFrame();
+        KGFAccessor.GetObject<BFGUI>().SetLoadingMode(false, false);
     }
 
     public void OutroFinished()
@@ -467,6 +485,7 @@ public class BFGameController : KGFObject
         GameObject aWorld = (GameObject)Instantiate(itsWorlds[theWorldID].gameObject);
         aWorld.SetActive(true);
         itsWorld = aWorld.GetComponent<BFWorld>();
+        GetComponent<BFSkyBoxes>().SetSkyBox(itsWorld.itsSkyBox);
         KGFAccessor.GetObject<BFSimulator>().SetWorld(itsWorlds[theWorldID]);
     }
 
@@ -490,6 +509,7 @@ public class BFGameController : KGFObject
         aCharacter.SetHealthToMax();
         aCharacter.SetStaminaToMax();
         aCharacter.ResetMaterial();
+        ResetPursuer();
         KGFAccessor.GetObject<BFSimulatorEnemies>().ResetAllEnemies();
         BFSimulator aSimulator = KGFAccessor.GetObject<BFSimulator>();
         aSimulator.ResetSpeed();
@@ -499,6 +519,16 @@ public class BFGameController : KGFObject
         itsLevelFinished = false;
         itsGameIsRunning = true;
         ResetGameStartTime();
+    }
+
+    /// <summary>
+    /// After a catch the zombies go down and the runner's material stops fading.
+    /// </summary>
+    private void ResetPursuer()
+    {
+        EnemyFollower aFollower = KGFAccessor.GetObject<EnemyFollower>();
+        iTween.Stop(aFollower.gameObject);
+        aFollower.Reset();
     }
 
     private void CollectDailyCoins()

@@ -528,6 +528,7 @@ public class BFSimulatorEnemies : KGFObject
 		{
 			itsEnemyCombatCurrent.ChangeHealth(-1*theWeapon.itsDamage);
 		}
+		itsEnemyCombatCurrent.ShowHitEffect(theWeapon);
 		EventEnemyHealthChanged.Trigger(this);
 		// Setting itsCombatFinished first blocks further hits and AI moves during the death
 		// cutscene.
@@ -559,6 +560,7 @@ public class BFSimulatorEnemies : KGFObject
 			KGFAccessor.GetObject<BFGUI>().Blood();
 			aSelf.ChangeHealth(-1*theWeapon.itsDamage);
 			aSelf.ChangeStamina(-1*theWeapon.itsDamageStamina);
+			aSelf.ShowHitEffect(theWeapon);
 			if(aSelf.GetHealth() == 0 )
 			{
 				aSelf.Death(BFCharacter.DeathType.Combat);	

@@ -257,14 +257,16 @@ public interface KGFIGui2D
 	void RenderGUI();
 }
 
-// Nothing is drawn, so no button is ever pressed.
+// Nothing is drawn; a button reports a press when the start program has set its caption in itsPressed for a GUI pass.
 public static class KGFGUIUtility
 {
 	public enum eStyleButton { eButton }
 
+	public static string itsPressed;
+
 	public static bool Button(string theText, eStyleButton theStyle, params GUILayoutOption[] theOptions)
 	{
-		return false;
+		return theText == itsPressed;
 	}
 
 	public static void Label(string theText, params GUILayoutOption[] theOptions)

@@ -1,4 +1,5 @@
 using Xunit;
+using GameMode = BFGameController.GameMode;
 
 public class StartTests
 {
@@ -6,8 +7,46 @@ public class StartTests
 	public void LoadingScreenLeadsToMainMenu()
 	{
 		Play aPlay = new Play();
+		Assert.True(Steps.Active("MenuLoading"));
 		string aOut = aPlay.Do("wait 1");
 		Assert.Contains("mode: Main", aOut);
 		Assert.Equal(BFGameController.GameMode.Main, aPlay.Mode);
+		Assert.False(Steps.Active("MenuLoading"));
+		Assert.True(KGFAccessor.GetObject<KGFSoundManager>().IsPlaying("music_main"));
+	}
+
+	[Fact]
+	public void EscapeBacksOutOneLevelAndQuitsFromTheMainMenu()
+	{
+		Play aPlay = new Play();
+		aPlay.Do("wait 1");
+		foreach (string aButton in new[] { "ButtonMenuPlay", "ButtonMenuMore", "ButtonSettingsOpen" })
+		{
+			aPlay.Do("click " + aButton, "key Escape");
+			Assert.Equal(GameMode.Main, aPlay.Mode);
+		}
+		aPlay.Do("click ButtonMenuMore", "click ButtonMenuCredits", "key Escape");
+		Assert.Equal(GameMode.MenuMore, aPlay.Mode);
+		aPlay.Do("key Escape");
+
+		Steps.TutorialsOff(aPlay);
+		Steps.StartStory(aPlay, false);
+		aPlay.Do("key Space");
+		Steps.WaitFor(aPlay, GameMode.SaveQuestion, 60);
+		aPlay.Do("click ButtonSaveInventory", "key Escape");
+		Assert.Equal(GameMode.SaveQuestion, aPlay.Mode);
+		aPlay.Do("click ButtonSaveNo", "click ButtonIngameInventory", "click ButtonInventoryBuy_weapon_chopper");
+		Assert.Equal(GameMode.ShopMoney, aPlay.Mode);
+		aPlay.Do("key Escape");
+		Assert.Equal(GameMode.Shop, aPlay.Mode);
+		aPlay.Do("key Escape");
+		Assert.Equal(GameMode.Shop, aPlay.Mode);
+		aPlay.Do("click ButtonInventoryBack");
+		Steps.WaitFor(aPlay, GameMode.InGame, 3);
+		aPlay.Do("key Escape");
+		Assert.Equal(GameMode.MenuPause, aPlay.Mode);
+		aPlay.Do("click ButtonMenuPauseExit");
+		Assert.Equal(GameMode.Main, aPlay.Mode);
+		Assert.False(aPlay.itsSession.Execute("key Escape"));
 	}
 }
