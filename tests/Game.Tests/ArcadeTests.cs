@@ -1,4 +1,3 @@
-using System.IO;
 using System.Text.RegularExpressions;
 using UnityEngine;
 using Xunit;
@@ -41,7 +40,7 @@ public class ArcadeTests
 	}
 
 	[Fact]
-	public void EachArcadeModeStartsAnEndlessRandomLevel()
+	public void MixRunsWithThePursuerAndFightWithEnemiesButNoPursuer()
 	{
 		Steps.ClearPurchases();
 		GoogleIAB.RecordPurchaseForTest("mode_arcade");

@@ -220,4 +220,51 @@ public class RunTests
 		aPlay.Do(Story.ToSave);
 		Assert.True(Story.Inventory.GetCoins() > aCoins, Story.Inventory.GetCoins() + " <= " + aCoins);
 	}
+
+	// The shop's restore asks the store again, so an unlock bought elsewhere comes back.
+	[Fact]
+	public void ShopRestoreBringsBackABoughtUnlock()
+	{
+		Steps.ClearPurchases();
+		Play aPlay = Story.NewRun();
+		GoogleIAB.RecordPurchaseForTest("mode_arcade_run");
+		aPlay.Do("click ButtonIngameInventory");
+		Assert.Equal(GameMode.Shop, aPlay.Mode);
+		Assert.False(Story.Inventory.GetIsPurchased("mode_arcade_run"));
+		aPlay.Do("click ButtonInventoryRestore", "wait 0.1");
+		Steps.ClearPurchases();
+		Assert.True(Story.Inventory.GetIsPurchased("mode_arcade_run"));
+	}
+
+	// In the endless run arcade mode (immune in test mode), fight items are not shown.
+	[Fact]
+	public void RunArcadePlacesABestItemEveryTenthTileAndHidesFightItems()
+	{
+		Steps.ClearPurchases();
+		GoogleIAB.RecordPurchaseForTest("mode_arcade_run");
+		Play aPlay = Story.TutorialsOff();
+		aPlay.Do("click ButtonMenuPlay", "click ButtonMenuArcadeRun", "click ButtonPreGameContinue", "key Space");
+		Steps.ClearPurchases();
+		Assert.False(Story.Inventory.GetIsItemDisplayed("weapon_mace"));
+		Assert.True(Story.Inventory.GetIsItemDisplayed("potion_health"));
+		string aOut = Story.UntilTile(aPlay, 9);
+		Assert.DoesNotContain("best_", aOut);
+		Assert.Equal(0, CountActive("best_"));
+		// From the 10th tile on, the next added tile with a best-item space gets one.
+		Story.Until(aPlay, () => CountActive("best_") > 0 || Story.Simulator.GetCurrentTileIndex() > 25, 80);
+		Assert.Equal(1, CountActive("best_"));
+	}
+
+	// A sound's pool item may last have played the other type (effects); a later music must still get the music volume.
+	[Fact]
+	public void MusicVolumeSetInTheSettingsAppliesToMusicStartedLater()
+	{
+		Play aPlay = new Play();
+		aPlay.Do("wait 2", "click ButtonSettingsOpen");
+		Story.Find("SliderMusic").GetComponent<UISlider>().sliderValue = 0.3f;
+		aPlay.Do("click ButtonSettingsOK");
+		Story.NewRun(aPlay);
+		AudioSourcePoolItem aMusic = Frame.GetAllObjects().ConvertAll(aGO => aGO.GetComponent<AudioSourcePoolItem>()).Find(anItem => anItem != null && anItem.itsID == "music_world0");
+		Assert.Equal(0.3f, aMusic.audio.volume, 3);
+	}
 }

@@ -130,10 +130,10 @@ public class StoryTests
 		{
 			Story.Until(aPlay, () => aPlay.Mode == GameMode.Tutorial);
 			Assert.Equal("Swipe UP to jump.", Story.Find("LabelTutorialText").GetComponent<UILabel>().text);
-			float aDistance = Story.Simulator.GetCurrentPercent();
+			float aPercent = Story.Simulator.GetCurrentPercent();
 			aPlay.Do("wait 1", "key DownArrow");
 			Assert.Equal(GameMode.Tutorial, aPlay.Mode);
-			Assert.Equal(aDistance, Story.Simulator.GetCurrentPercent());
+			Assert.Equal(aPercent, Story.Simulator.GetCurrentPercent());
 			string aOut = aPlay.Do("key UpArrow", "wait 2");
 			Assert.Contains("Trap Exit Died=False", aOut);
 			// Back to the menu and into a new game, which keeps the hint counts of this session.
