@@ -162,14 +162,16 @@ public static class WorldScene
 		aSlideHint.itsSpriteNames = new string[] { "swipe_down" };
 		aSlideHint.itsWaitKey = KeyCode.DownArrow;
 		aSlideHint.itsDisplayCount = 3;
+		aSlideHint.itsDisplayShopButton = true;
 		AutoPilot(aSlide, KeyCode.DownArrow, -10f);
 		Go(aSlide.gameObject, "Stamp", new Vector3(0f, 3f, -1f)).AddComponent<BFTrapStamp>();
 
-		// an obstacle on the middle lane, passed on the left lane
+		// an obstacle on the middle lane, passed on the left lane, then a force-run zone
 		BFTile aBlock = Tile(aStore, BFLevel.TileType.Straight, 3, BFTile.TileExtraInfo.None);
 		Zone<BFChangeAllowedSideways>(aBlock, "LanesLeftMiddle", -28f, -26f).itsAllowedSideWays = BFChangeAllowedSideways.AllowedSidewaysType.LeftMiddle;
 		Trap(aBlock, TrapType.InstantDeathBackward, 0f, 2f, 1.6f, 0f, 3f);
 		Zone<BFChangeAllowedSideways>(aBlock, "LanesAll", 8f, 10f).itsAllowedSideWays = BFChangeAllowedSideways.AllowedSidewaysType.All;
+		Trap(aBlock, TrapType.ForceRun, 12f, 20f);
 
 		// a slow area holding walking over a force-walk zone
 		BFTile aSlow = Tile(aStore, BFLevel.TileType.Straight, 4, BFTile.TileExtraInfo.None);

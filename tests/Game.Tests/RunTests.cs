@@ -169,9 +169,9 @@ public class RunTests
 		Assert.Equal(GameMode.Dying, aPlay.Mode);
 	}
 
-	// World 2's second tile: a slow area over a force-walk zone.
+	// World 2's second tile: a slow area over a force-walk zone; world 1's obstacle tile ends in a force-run zone.
 	[Fact]
-	public void SlowAreaHoldsWalkingAndForceWalkZoneKillsARunner()
+	public void SlowAreaHoldsWalkingAndForceZonesKillInTheOtherMode()
 	{
 		Play aPlay = Story.ToWorld(2);
 		string aOut = Story.UntilTile(aPlay, 1, 0.45f);
@@ -186,6 +186,15 @@ public class RunTests
 		Story.UntilTile(aPlay, 1, 0.45f);
 		Story.Simulator.SetMaxWalkMode(false);
 		aPlay.Do("wait 0.5");
+		Assert.Equal(GameMode.Dying, aPlay.Mode);
+
+		aPlay = Story.ToWorld(1);
+		Story.UntilTile(aPlay, 2, 0.1f);
+		aPlay.Do("swipe Left");
+		Story.UntilTile(aPlay, 2, 0.6f);
+		Story.Runner.SetStamina(0);
+		aOut = Story.UntilTile(aPlay, 3);
+		Assert.Contains("Trap Enter:Body/TrapForceRun/ForceRun", aOut);
 		Assert.Equal(GameMode.Dying, aPlay.Mode);
 	}
 

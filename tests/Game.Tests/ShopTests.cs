@@ -91,17 +91,11 @@ public class ShopTests
 		Assert.False(Inventory.GetIsPurchased("mode_arcade"));
 	}
 
-	// The scene's world has no hint with a shop button, so the test turns it on for the hint zones, as a level designer would.
 	[Fact]
 	public void ShopOpensFromATutorialAndBackResumesTheRun()
 	{
 		Play aPlay = new Play();
 		aPlay.Do("wait 1");
-		foreach (GameObject aGO in Frame.GetAllObjects())
-		{
-			foreach (BFTutorialScreen aHint in aGO.GetComponents<BFTutorialScreen>())
-				aHint.itsDisplayShopButton = true;
-		}
 		Steps.StartStory(aPlay, false);
 		for (int i = 0; i < 60 && !Steps.Active("ButtonTutorialInventory"); i++)
 			aPlay.Do(aPlay.Mode == GameMode.Tutorial ? "key UpArrow" : "wait 0.5");
