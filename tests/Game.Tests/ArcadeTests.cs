@@ -34,6 +34,19 @@ public class ArcadeTests
 			aPlay.Do("click ButtonMenuPlayStoryBack");
 			Assert.Equal(GameMode.MenuPlay, aPlay.Mode);
 		}
+		// While the store's purchase list has not arrived, and where billing is missing, the billing screens come first.
+		BFInventory aInventory = KGFAccessor.GetObject<BFInventory>();
+		typeof(BFInventory).GetField("itsGoolgePurchaseList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(aInventory, null);
+		aPlay.Do("click ButtonMenuArcadeRun");
+		Assert.Equal(GameMode.BillingNotReady, aPlay.Mode);
+		aPlay.Do("click ButtonMenuPlayStoryBack");
+		typeof(BFInventory).GetField("itsBillingSupported", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(aInventory, false);
+		aPlay.Do("click ButtonMenuArcadeRun");
+		Assert.Equal(GameMode.BillingNotSupported, aPlay.Mode);
+		aPlay.Do("click ButtonMenuPlayStoryBack");
+		aInventory.Restore();
+		typeof(BFInventory).GetField("itsBillingSupported", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(aInventory, true);
+
 		aPlay.Do("click ButtonMenuArcadeRun");
 		Assert.Equal(GameMode.PreGame, aPlay.Mode);
 		Assert.True(BFGameController.GetArcadeMode());
