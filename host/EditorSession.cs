@@ -25,15 +25,15 @@ public class EditorSession
 		if (aTileUnknown == null)
 			aTileUnknown = BuildTileUnknown(aWorld.transform.parent.gameObject);
 
-		GameObject aCameraGO = Top(aTop, "EditorCamera");
+		GameObject aCameraGO = MainScene.Top(aTop, "EditorCamera");
 		aCameraGO.transform.position = new Vector3(0.5f, 20f, 1.5f);
 		aCameraGO.transform.rotation = Quaternion.Euler(90f, 0f, 0f);
 		aCameraGO.AddComponent<Camera>().orthographicSize = 10f;
 		aCameraGO.AddComponent<BFEditorCamera>();
 
-		BFEditorDisplayTiles aTiles = Top(aTop, "DisplayTiles").AddComponent<BFEditorDisplayTiles>();
+		BFEditorDisplayTiles aTiles = MainScene.Top(aTop, "DisplayTiles").AddComponent<BFEditorDisplayTiles>();
 		aTiles.itsTileUnknown = aTileUnknown;
-		BFEditorDisplayEnemies anEnemies = Top(aTop, "DisplayEnemies").AddComponent<BFEditorDisplayEnemies>();
+		BFEditorDisplayEnemies anEnemies = MainScene.Top(aTop, "DisplayEnemies").AddComponent<BFEditorDisplayEnemies>();
 		List<BFEditorEnemyIcon> anIcons = new List<BFEditorEnemyIcon>();
 		foreach (string anID in WorldScene.GetEnemyIDs())
 		{
@@ -45,14 +45,14 @@ public class EditorSession
 		}
 		anEnemies.itsEnemyIcons = anIcons.ToArray();
 
-		itsMouse = Top(aTop, "Mouse").AddComponent<BFEditorDisplayMouse>();
-		itsEditor = Top(aTop, "Editor").AddComponent<BFEditor>();
+		itsMouse = MainScene.Top(aTop, "Mouse").AddComponent<BFEditorDisplayMouse>();
+		itsEditor = MainScene.Top(aTop, "Editor").AddComponent<BFEditor>();
 		itsEditor.itsWorld = aWorld;
 		itsEditor.itsDisplayTiles = aTiles;
-		itsEditor.itsDisplayKnobs = Top(aTop, "DisplayKnobs").AddComponent<BFEditorDisplayKnobs>();
-		itsEditor.itsDisplayConnections = Top(aTop, "DisplayConnections").AddComponent<BFEditorDisplayConnections>();
+		itsEditor.itsDisplayKnobs = MainScene.Top(aTop, "DisplayKnobs").AddComponent<BFEditorDisplayKnobs>();
+		itsEditor.itsDisplayConnections = MainScene.Top(aTop, "DisplayConnections").AddComponent<BFEditorDisplayConnections>();
 		itsEditor.itsDisplayEnemies = anEnemies;
-		itsEditor.itsDisplayStartIndicator = Top(aTop, "DisplayStartIndicator").AddComponent<BFEditorDisplayStartIndicator>();
+		itsEditor.itsDisplayStartIndicator = MainScene.Top(aTop, "DisplayStartIndicator").AddComponent<BFEditorDisplayStartIndicator>();
 		itsEditor.itsDisplayMouse = itsMouse;
 
 		foreach (GameObject aGO in aTop)
@@ -70,27 +70,8 @@ public class EditorSession
 		aGO.transform.parent = theStore.transform;
 		BFTile aTile = aGO.AddComponent<BFTile>();
 		aTile.itsType = BFLevel.TileType.Unknown;
-		BFTile.Path aPath = new BFTile.Path();
-		aPath.itsDir = LinkDirection.Forward;
-		aPath.itsPoints = new Transform[] { Point(aGO, "PathStart", -30f), Point(aGO, "PathEnd", 30f) };
-		aTile.itsPaths = new BFTile.Path[] { aPath };
+		aTile.itsPaths = new BFTile.Path[] { WorldScene.Path(aTile, LinkDirection.Forward, new Vector3(0f, 0f, -30f), new Vector3(0f, 0f, 30f)) };
 		return aTile;
-	}
-
-	static Transform Point(GameObject theParent, string theName, float theZ)
-	{
-		Transform aPoint = new GameObject(theName).transform;
-		aPoint.parent = theParent.transform;
-		aPoint.localPosition = new Vector3(0f, 0f, theZ);
-		return aPoint;
-	}
-
-	static GameObject Top(List<GameObject> theTop, string theName)
-	{
-		GameObject aGO = new GameObject(theName);
-		aGO.SetActive(false);
-		theTop.Add(aGO);
-		return aGO;
 	}
 
 	public bool Execute(string theLine)

@@ -543,7 +543,7 @@ public static class MainScene
 		return null;
 	}
 
-	static GameObject Top(List<GameObject> theTop, string theName)
+	internal static GameObject Top(List<GameObject> theTop, string theName)
 	{
 		GameObject aGO = new GameObject(theName);
 		aGO.SetActive(false);

@@ -22,8 +22,16 @@ public static class Program
 		string aLine;
 		while ((aLine = Console.ReadLine()) != null)
 		{
-			if (!aExecute(aLine))
-				break;
+			try
+			{
+				if (!aExecute(aLine))
+					break;
+			}
+			catch (Exception anException) when (anException is ArgumentException || anException is FormatException || anException is IndexOutOfRangeException)
+			{
+				// A mistyped name or number in a command is reported and the session goes on.
+				Console.WriteLine("bad command: " + aLine);
+			}
 		}
 	}
 }

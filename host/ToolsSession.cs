@@ -24,23 +24,23 @@ public class ToolsSession
 		KGFSoundManager.EventVolumeChanged = new KGFDelegate();
 		List<GameObject> aTop = new List<GameObject>();
 
-		itsSound = Top(aTop, "SoundManager").AddComponent<KGFSoundManager>();
+		itsSound = MainScene.Top(aTop, "SoundManager").AddComponent<KGFSoundManager>();
 		foreach (string anID in new string[] { "1", "2" })
 			itsSound.itsClips.Add(new KGFSoundManager.AudioClipID { itsID = anID, itsClipNames = new string[] { "music_test" + anID } });
-		Top(aTop, "SoundTest").AddComponent<SoundTest>();
+		MainScene.Top(aTop, "SoundTest").AddComponent<SoundTest>();
 
-		GameObject aPreview = Top(aTop, "CharacterPreview");
+		GameObject aPreview = MainScene.Top(aTop, "CharacterPreview");
 		itsPreview = aPreview.AddComponent<Animation>();
 		foreach (string aClip in new string[] { "idle", "walk", "run", "jump", "roll", "attack_sword", "death" })
 			itsPreview.AddClip(new AnimationClip { name = aClip }, aClip);
 		aPreview.AddComponent<CharacterAnimator>();
 
-		GameObject aMover = Top(aTop, "Mover");
+		GameObject aMover = MainScene.Top(aTop, "Mover");
 		itsMover = aMover.transform;
 		aMover.AddComponent<CharacterController>();
 		aMover.AddComponent<MovementScript>();
 
-		GameObject aCamera = Top(aTop, "OrbitCamera");
+		GameObject aCamera = MainScene.Top(aTop, "OrbitCamera");
 		aCamera.AddComponent<Camera>();
 		itsOrbitCam = aCamera.AddComponent<KGFOrbitCam>();
 		itsOrbitCam.itsInputEnabled = false;
@@ -49,7 +49,7 @@ public class ToolsSession
 		aCamera.AddComponent<TwirlEffect>().shader = Shader.Find("Hidden/Twirt Effect Shader");
 		aCamera.AddComponent<VortexEffect>().shader = Shader.Find("Hidden/Twist Effect");
 
-		itsIndicator = Top(aTop, "Indicator").AddComponent<KGFIndicator>();
+		itsIndicator = MainScene.Top(aTop, "Indicator").AddComponent<KGFIndicator>();
 		itsIndicator.itsMaterialFront = new Material(Shader.Find("Unlit/Transparent"));
 		itsIndicator.itsMaterialFront.color = Color.green;
 		itsIndicator.itsMaterialBack = new Material(Shader.Find("Unlit/Transparent"));
@@ -58,14 +58,6 @@ public class ToolsSession
 		foreach (GameObject aGO in aTop)
 			aGO.SetActive(true);
 		Frame.Step();
-	}
-
-	static GameObject Top(List<GameObject> theTop, string theName)
-	{
-		GameObject aGO = new GameObject(theName);
-		aGO.SetActive(false);
-		theTop.Add(aGO);
-		return aGO;
 	}
 
 	// The GUI pass the engine makes after each frame (OnGUI), then the next frame: every 2D GUI renders, a pressed

@@ -19,11 +19,11 @@ public static class WorldScene
 	public static List<GameObject> Build()
 	{
 		List<GameObject> aTop = new List<GameObject>();
-		GameObject aPrefabs = Top(aTop, "Prefabs");
+		GameObject aPrefabs = MainScene.Top(aTop, "Prefabs");
 		GameObject aStore = Go(aPrefabs, "Store");
 		aStore.SetActive(false);
 
-		BFSimulator aSimulator = Top(aTop, "Simulator").AddComponent<BFSimulator>();
+		BFSimulator aSimulator = MainScene.Top(aTop, "Simulator").AddComponent<BFSimulator>();
 		aSimulator.itsSpeedRun = aSimulator.itsSpeedRunDefault = 24f;
 		aSimulator.itsSpeedWalk = aSimulator.itsSpeedWalkDefault = 12f;
 		aSimulator.itsSpeedChangeTime = 0.5f;
@@ -37,19 +37,19 @@ public static class WorldScene
 		}
 		aSimulator.itsTilePrefabs = aWorlds[0].itsTiles;
 
-		GameObject aCameraRoot = Top(aTop, "CameraRoot");
+		GameObject aCameraRoot = MainScene.Top(aTop, "CameraRoot");
 		aSimulator.itsTransformCameraRootDefault = aCameraRoot.transform;
 		aSimulator.itsTranformUpVector = Go(aCameraRoot, "UpVector").transform;
 		aSimulator.itsTransformCameraLookAt = Go(aSimulator.itsTranformUpVector.gameObject, "CameraLookAt", new Vector3(0f, 2f, 0f)).transform;
 
 		GameObject anArrow = Go(aStore, "Arrow");
 		Transform aSpine;
-		BFCharacter aCharacter = BuildRunner(Top(aTop, "Runner"), anArrow, out aSpine);
+		BFCharacter aCharacter = BuildRunner(MainScene.Top(aTop, "Runner"), anArrow, out aSpine);
 		aSimulator.itsCharacter = aCharacter;
 		aSimulator.itsTransformCharacter = aCharacter.transform;
-		Top(aTop, "CameraFollow").AddComponent<AttachCamera>().target = aCharacter.transform;
+		MainScene.Top(aTop, "CameraFollow").AddComponent<AttachCamera>().target = aCharacter.transform;
 
-		EnemyFollower aPursuer = Top(aTop, "Pursuer").AddComponent<EnemyFollower>();
+		EnemyFollower aPursuer = MainScene.Top(aTop, "Pursuer").AddComponent<EnemyFollower>();
 		aPursuer.itsZombie1 = Go(aPursuer.gameObject, "Zombie1", new Vector3(-1f, 0f, 0f));
 		aPursuer.itsZombie2 = Go(aPursuer.gameObject, "Zombie2", new Vector3(1f, 0f, 0f));
 		aPursuer.itsZombie1.AddComponent<Animation>();
@@ -64,12 +64,12 @@ public static class WorldScene
 		aGrowl.loop = true;
 		aGrowl.gameObject.AddComponent<KGFSound3D>().itsType = KGFSoundManager.KGFAudioType.SFX;
 
-		rotate aRotator = Top(aTop, "DeathRotator").AddComponent<rotate>();
+		rotate aRotator = MainScene.Top(aTop, "DeathRotator").AddComponent<rotate>();
 		aRotator.itsRotation = new Vector3(0f, 360f, 0f);
 		aRotator.enabled = false;
 		aSimulator.itsRotateDefaultDeath = aRotator;
 
-		GameObject anEnemiesGO = Top(aTop, "SimulatorEnemies");
+		GameObject anEnemiesGO = MainScene.Top(aTop, "SimulatorEnemies");
 		BFSimulatorEnemies anEnemies = anEnemiesGO.AddComponent<BFSimulatorEnemies>();
 		anEnemies.itsEnemies = new BFEnemy[] { BuildEnemy(aStore, itsEnemyIDs[0], null), BuildEnemy(aStore, itsEnemyIDs[1], anArrow) };
 		anEnemies.itsOneHitKillEffect = Effect(aStore, "OneHitKillEffect");
@@ -79,7 +79,7 @@ public static class WorldScene
 		aSimulator.itsSimulatorEnemies = anEnemies;
 
 		// the sprite-sheet effect of a landed hit, the same for every weapon
-		BFSpriteAnimator aHitEffect = Top(aTop, "HitEffect").AddComponent<BFSpriteAnimator>();
+		BFSpriteAnimator aHitEffect = MainScene.Top(aTop, "HitEffect").AddComponent<BFSpriteAnimator>();
 		aHitEffect.itsPlane = Go(aHitEffect.gameObject, "Plane");
 		aHitEffect.itsPlane.AddComponent<MeshRenderer>().sharedMaterial = new Material(Shader.Find("Particles/Additive"));
 		aHitEffect.itsDuration = 0.5f;
@@ -90,7 +90,7 @@ public static class WorldScene
 		foreach (BFWeapon aWeapon in aWeapons)
 			aWeapon.itsEffect = aHitEffect;
 
-		BFSimulatorItems anItems = Top(aTop, "SimulatorItems").AddComponent<BFSimulatorItems>();
+		BFSimulatorItems anItems = MainScene.Top(aTop, "SimulatorItems").AddComponent<BFSimulatorItems>();
 		BFItem aCoin = Item(aStore, "coin", BFInventory.MagnetType.Coins, null, 0);
 		aCoin.itsCoinsChange = 10;
 		Go(aCoin.gameObject, "CoinSprite").AddComponent<BFLookat>();
@@ -317,7 +317,7 @@ public static class WorldScene
 		return aGO.AddComponent<T>();
 	}
 
-	static BFTile.Path Path(BFTile theTile, LinkDirection theDir, params Vector3[] thePoints)
+	internal static BFTile.Path Path(BFTile theTile, LinkDirection theDir, params Vector3[] thePoints)
 	{
 		BFTile.Path aPath = new BFTile.Path();
 		aPath.itsDir = theDir;
@@ -372,14 +372,6 @@ public static class WorldScene
 	{
 		GameObject aGO = Go(theParent, theName);
 		aGO.AddComponent<ParticleSystem>();
-		return aGO;
-	}
-
-	static GameObject Top(List<GameObject> theTop, string theName)
-	{
-		GameObject aGO = new GameObject(theName);
-		aGO.SetActive(false);
-		theTop.Add(aGO);
 		return aGO;
 	}
 

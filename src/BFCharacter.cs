@@ -122,38 +122,35 @@ public class BFCharacter : KGFObject, IBFCharacterAnimation
 			return;
 		}
 		itsActionTime += Time.deltaTime;
-		if (itsActiveAction == BFActionType.Attack)
-		{
-			// A weapon with a projectile shoots at its long range start time, any other deals
-			// damage at its deferred damage time.
-			bool aLongRange = itsWeaponActive.itsPrefabLongRange != null;
-			float aDamageTime = aLongRange ? itsWeaponActive.itsLongRangeStartTime : itsWeaponActive.itsDeferedDamageTime;
-			if (!itsDamageDone && itsActionTime >= aDamageTime)
-			{
-				itsDamageDone = true;
-				KGFAccessor.GetObject<KGFSoundManager>().PlaySFX(itsWeaponActive.itsSoundAttack);
-				if (aLongRange)
-				{
-					EventShot.Trigger(this);
-				}
-				else
-				{
-					EventDamage.Trigger(this);
-				}
-			}
-			if (itsDamageDone && itsActionTime >= Mathf.Max(itsWeaponActive.itsTimeAttack, aDamageTime) + itsWeaponActive.itsTimePrepareAttackAfter)
-			{
-				EndAction();
-			}
-		}
-		else if (itsActiveAction == BFActionType.Evade && itsActionTime >= itsWeaponActive.itsTimeEvad)
+		if (UpdateActionTime(this, itsActiveAction, itsWeaponActive, itsTimeHit, itsActionTime, ref itsDamageDone, EventShot, EventDamage))
 		{
 			EndAction();
 		}
-		else if (itsActiveAction == BFActionType.Hit && itsActionTime >= itsTimeHit)
+	}
+
+	/// <summary>
+	/// The action timing of the runner and of BFEnemy; true when the action is over. A weapon with a
+	/// projectile shoots at its long range start time, any other deals damage at its deferred damage time.
+	/// </summary>
+	internal static bool UpdateActionTime(object theSender, BFActionType theAction, BFWeapon theWeapon, float theTimeHit, float theActionTime, ref bool theDamageDone, KGFDelegate theEventShot, KGFDelegate theEventDamage)
+	{
+		if (theAction == BFActionType.Attack)
 		{
-			EndAction();
+			bool aLongRange = theWeapon.itsPrefabLongRange != null;
+			float aDamageTime = aLongRange ? theWeapon.itsLongRangeStartTime : theWeapon.itsDeferedDamageTime;
+			if (!theDamageDone && theActionTime >= aDamageTime)
+			{
+				theDamageDone = true;
+				KGFAccessor.GetObject<KGFSoundManager>().PlaySFX(theWeapon.itsSoundAttack);
+				(aLongRange ? theEventShot : theEventDamage).Trigger(theSender);
+			}
+			return theDamageDone && theActionTime >= Mathf.Max(theWeapon.itsTimeAttack, aDamageTime) + theWeapon.itsTimePrepareAttackAfter;
 		}
+		if (theAction == BFActionType.Evade)
+		{
+			return theActionTime >= theWeapon.itsTimeEvad;
+		}
+		return theAction == BFActionType.Hit && theActionTime >= theTimeHit;
 	}
 
 	private void UpdateStamina()

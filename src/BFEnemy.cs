@@ -100,34 +100,7 @@ public class BFEnemy : MonoBehaviour, IBFCharacterAnimation
 			return;
 		}
 		itsActionTime += Time.deltaTime;
-		if (itsActiveAction == BFActionType.Attack)
-		{
-			// Same timing as the runner: a projectile weapon shoots, any other deals damage.
-			bool aLongRange = itsWeapon.itsPrefabLongRange != null;
-			float aDamageTime = aLongRange ? itsWeapon.itsLongRangeStartTime : itsWeapon.itsDeferedDamageTime;
-			if (!itsDamageDone && itsActionTime >= aDamageTime)
-			{
-				itsDamageDone = true;
-				KGFAccessor.GetObject<KGFSoundManager>().PlaySFX(itsWeapon.itsSoundAttack);
-				if (aLongRange)
-				{
-					EventShot.Trigger(this);
-				}
-				else
-				{
-					EventDamage.Trigger(this);
-				}
-			}
-			if (itsDamageDone && itsActionTime >= Mathf.Max(itsWeapon.itsTimeAttack, aDamageTime) + itsWeapon.itsTimePrepareAttackAfter)
-			{
-				EndAction();
-			}
-		}
-		else if (itsActiveAction == BFActionType.Evade && itsActionTime >= itsWeapon.itsTimeEvad)
-		{
-			EndAction();
-		}
-		else if (itsActiveAction == BFActionType.Hit && itsActionTime >= itsTimeHit)
+		if (BFCharacter.UpdateActionTime(this, itsActiveAction, itsWeapon, itsTimeHit, itsActionTime, ref itsDamageDone, EventShot, EventDamage))
 		{
 			EndAction();
 		}

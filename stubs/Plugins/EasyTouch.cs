@@ -4,12 +4,11 @@ using UnityEngine;
 public class EasyTouch : MonoBehaviour
 {
 	public delegate void SwipeHandler(Gesture gesture);
-	public delegate void SwipeEndHandler(Gesture gesture);
 
 	public enum SwipeType { None, Left, Right, Up, Down, Other }
 
 	public static event SwipeHandler On_Swipe;
-	public static event SwipeEndHandler On_SwipeEnd;
+	public static event SwipeHandler On_SwipeEnd;
 
 	// Raises On_Swipe then On_SwipeEnd with one gesture of that direction.
 	public static void Swipe(SwipeType theType)

@@ -199,10 +199,6 @@ public static class KGFSplineUtil
 public class KGFOrbitCam : KGFObject
 {
 	public bool itsInputEnabled = true;
-	public KGFOrbitCamSettings itsCurrentSettings;
-	public float itsShakeTime;
-	public float itsShakeStrength;
-	public float itsShakeFrequency;
 
 	public void EnableInput(bool theEnable)
 	{
@@ -211,14 +207,10 @@ public class KGFOrbitCam : KGFObject
 
 	public void ResetAllInstant()
 	{
-		itsShakeTime = 0f;
 	}
 
 	public void ShakeSimple(float theTime, float theStrength, float theFrequency)
 	{
-		itsShakeTime = theTime;
-		itsShakeStrength = theStrength;
-		itsShakeFrequency = theFrequency;
 	}
 }
 
@@ -226,11 +218,6 @@ public class KGFOrbitCamSettings : KGFObject
 {
 	public void Apply()
 	{
-		KGFOrbitCam anOrbitCam = KGFAccessor.GetObject<KGFOrbitCam>();
-		if (anOrbitCam != null)
-		{
-			anOrbitCam.itsCurrentSettings = this;
-		}
 	}
 }
 

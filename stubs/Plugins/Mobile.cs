@@ -212,14 +212,10 @@ public class GPGManager : MonoBehaviour
 // Logs in a local account; a post is written to twitter_post.txt and twitter_post.png.
 public static class TwitterAndroid
 {
-	static string itsConsumerKey;
-	static string itsConsumerSecret;
 	static bool itsLoggedIn;
 
 	public static void init(string consumerKey, string consumerSecret)
 	{
-		itsConsumerKey = consumerKey;
-		itsConsumerSecret = consumerSecret;
 	}
 
 	public static void showLoginDialog()

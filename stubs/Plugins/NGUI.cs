@@ -122,10 +122,8 @@ public class UIDraggablePanel : MonoBehaviour
 
 public class UIGrid : MonoBehaviour
 {
-	public float cellWidth = 200f;
 	public float cellHeight = 200f;
 	public bool sorted = false;
-	public bool hideInactive = true;
 	public bool repositionNow = false;
 
 	void Update()
@@ -143,7 +141,7 @@ public class UIGrid : MonoBehaviour
 		List<Transform> aList = new List<Transform>();
 		foreach (Transform aChild in transform)
 		{
-			if (hideInactive && !aChild.gameObject.activeSelf) continue;
+			if (!aChild.gameObject.activeSelf) continue;
 			aList.Add(aChild);
 		}
 		if (sorted)

@@ -5,8 +5,8 @@ using UnityEngine;
 
 public class iTween : MonoBehaviour
 {
-	public enum EaseType { easeInQuad, easeOutQuad, easeInOutQuad, linear }
-	public enum LoopType { none, loop, pingPong }
+	public enum EaseType { linear }
+	public enum LoopType { none, pingPong }
 
 	enum Kind { Value, Move, Scale, Color }
 
@@ -189,7 +189,6 @@ public class iTween : MonoBehaviour
 		}
 		if (itsLoopType == LoopType.none)
 		{
-			itsStopped = true;
 			Destroy(this);
 			if (itsArgs.Contains("oncomplete"))
 			{

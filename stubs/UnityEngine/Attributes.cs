@@ -17,8 +17,4 @@ namespace UnityEngine
 	public sealed class HideInInspector : Attribute
 	{
 	}
-
-	public sealed class SerializeField : Attribute
-	{
-	}
 }

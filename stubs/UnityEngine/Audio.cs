@@ -3,20 +3,13 @@ namespace UnityEngine
 {
 	public class AudioClip : Object
 	{
-		float itsLength;
-
-		public AudioClip() : this(string.Empty)
-		{
-		}
-
-		/// A placeholder clip: a name and a length in seconds (Resources.Load gives one of 2 s).
-		public AudioClip(string theName, float theLength = 2f)
+		/// A placeholder clip of 2 s (Resources.Load gives one).
+		public AudioClip(string theName)
 		{
 			name = theName;
-			itsLength = theLength;
 		}
 
-		public float length { get { return itsLength; } }
+		public float length { get { return 2f; } }
 	}
 
 	/// Playing is kept as state: a non-looping clip ends its length (Time.time) after it was started.

@@ -89,10 +89,5 @@ namespace UnityEngine
 		{
 			return Frame.StartCoroutine(this, routine);
 		}
-
-		public void StopAllCoroutines()
-		{
-			Frame.StopCoroutines(this);
-		}
 	}
 }

@@ -30,7 +30,6 @@ namespace UnityEngine
 		IEnumerator itsRoutine;
 		int itsFrame;
 		double itsWaitUntil;
-		Coroutine itsWaitFor;
 
 		internal Coroutine(MonoBehaviour theOwner, IEnumerator theRoutine)
 		{
@@ -41,7 +40,7 @@ namespace UnityEngine
 		// yield null and WaitForSeconds resume in a later frame; WaitForEndOfFrame is resumed by Frame after LateUpdate
 		internal bool IsReady
 		{
-			get { return !itsDone && !itsEndOfFrame && Frame.itsFrameCount > itsFrame && Time.itsTime >= itsWaitUntil && (itsWaitFor == null || itsWaitFor.itsDone); }
+			get { return !itsDone && !itsEndOfFrame && Frame.itsFrameCount > itsFrame && Time.itsTime >= itsWaitUntil; }
 		}
 
 		internal void Resume()
@@ -69,7 +68,6 @@ namespace UnityEngine
 			object aYield = itsRoutine.Current;
 			itsFrame = Frame.itsFrameCount;
 			itsWaitUntil = double.MinValue;
-			itsWaitFor = aYield as Coroutine;
 			if (aYield is WaitForSeconds)
 				itsWaitUntil = Time.itsTime + ((WaitForSeconds)aYield).itsSeconds;
 			itsEndOfFrame = aYield is WaitForEndOfFrame;

@@ -19,10 +19,6 @@ namespace UnityEngine
 			Frame.itsObjects.Add(this);
 		}
 
-		public GameObject() : this("New Game Object")
-		{
-		}
-
 		// an unregistered copy of theSource's own state, for Instantiate
 		internal GameObject(GameObject theSource, Transform theParent)
 		{
@@ -88,18 +84,21 @@ namespace UnityEngine
 			foreach (GameObject aGameObject in CollectHierarchy(new List<GameObject>(), false))
 			{
 				foreach (Component aComponent in aGameObject.itsComponents.ToArray())
-				{
-					if (aComponent.itsDestroyed || !aGameObject.activeInHierarchy)
-						continue;
-					if (!aComponent.itsAwoken)
-					{
-						aComponent.itsAwoken = true;
-						Frame.Call(aComponent, "Awake");
-					}
-					if (aComponent.IsEnabled && !aComponent.itsDestroyed && aGameObject.activeInHierarchy)
-						Frame.Call(aComponent, "OnEnable");
-				}
+					Wake(aComponent);
 			}
+		}
+
+		static void Wake(Component theComponent)
+		{
+			if (theComponent.itsDestroyed || !theComponent.itsGameObject.activeInHierarchy)
+				return;
+			if (!theComponent.itsAwoken)
+			{
+				theComponent.itsAwoken = true;
+				Frame.Call(theComponent, "Awake");
+			}
+			if (theComponent.IsEnabled && !theComponent.itsDestroyed && theComponent.itsGameObject.activeInHierarchy)
+				Frame.Call(theComponent, "OnEnable");
 		}
 
 		internal static void Deactivate(List<GameObject> theList)
@@ -125,13 +124,7 @@ namespace UnityEngine
 			Component aComponent = (Component)Activator.CreateInstance(theType, true);
 			aComponent.itsGameObject = this;
 			itsComponents.Add(aComponent);
-			if (activeInHierarchy)
-			{
-				aComponent.itsAwoken = true;
-				Frame.Call(aComponent, "Awake");
-				if (aComponent.IsEnabled && !aComponent.itsDestroyed && activeInHierarchy)
-					Frame.Call(aComponent, "OnEnable");
-			}
+			Wake(aComponent);
 			return aComponent;
 		}
 
@@ -180,9 +173,6 @@ namespace UnityEngine
 		public Renderer renderer { get { return GetComponent<Renderer>(); } }
 		public Animation animation { get { return GetComponent<Animation>(); } }
 		public AudioSource audio { get { return GetComponent<AudioSource>(); } }
-		public Collider collider { get { return GetComponent<Collider>(); } }
-		public Camera camera { get { return GetComponent<Camera>(); } }
-		public ParticleSystem particleSystem { get { return GetComponent<ParticleSystem>(); } }
 
 		public void SendMessage(string theName)
 		{

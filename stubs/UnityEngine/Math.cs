@@ -15,23 +15,16 @@ namespace UnityEngine
 			y = theY;
 		}
 
-		public static Vector2 zero { get { return new Vector2(0, 0); } }
 		public static Vector2 one { get { return new Vector2(1, 1); } }
 
 		public float sqrMagnitude { get { return x * x + y * y; } }
-		public float magnitude { get { return Mathf.Sqrt(sqrMagnitude); } }
 
-		public static Vector2 operator +(Vector2 a, Vector2 b) { return new Vector2(a.x + b.x, a.y + b.y); }
 		public static Vector2 operator -(Vector2 a, Vector2 b) { return new Vector2(a.x - b.x, a.y - b.y); }
-		public static Vector2 operator -(Vector2 a) { return new Vector2(-a.x, -a.y); }
 		public static Vector2 operator *(Vector2 a, float d) { return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator *(float d, Vector2 a) { return new Vector2(a.x * d, a.y * d); }
-		public static Vector2 operator /(Vector2 a, float d) { return new Vector2(a.x / d, a.y / d); }
 		public static bool operator ==(Vector2 lhs, Vector2 rhs) { return (lhs - rhs).sqrMagnitude < 9.99999944E-11f; }
 		public static bool operator !=(Vector2 lhs, Vector2 rhs) { return !(lhs == rhs); }
 
 		public static implicit operator Vector2(Vector3 v) { return new Vector2(v.x, v.y); }
-		public static implicit operator Vector3(Vector2 v) { return new Vector3(v.x, v.y, 0); }
 
 		public override bool Equals(object theOther)
 		{
@@ -71,9 +64,7 @@ namespace UnityEngine
 		public static Vector3 up { get { return new Vector3(0, 1, 0); } }
 		public static Vector3 down { get { return new Vector3(0, -1, 0); } }
 		public static Vector3 forward { get { return new Vector3(0, 0, 1); } }
-		public static Vector3 back { get { return new Vector3(0, 0, -1); } }
 		public static Vector3 right { get { return new Vector3(1, 0, 0); } }
-		public static Vector3 left { get { return new Vector3(-1, 0, 0); } }
 
 		public float sqrMagnitude { get { return x * x + y * y + z * z; } }
 		public float magnitude { get { return Mathf.Sqrt(sqrMagnitude); } }
@@ -85,11 +76,6 @@ namespace UnityEngine
 				float aLength = magnitude;
 				return aLength > 1E-05f ? this / aLength : zero;
 			}
-		}
-
-		public void Normalize()
-		{
-			this = normalized;
 		}
 
 		public static float Dot(Vector3 lhs, Vector3 rhs)
@@ -125,11 +111,6 @@ namespace UnityEngine
 		public static Vector3 Scale(Vector3 a, Vector3 b)
 		{
 			return new Vector3(a.x * b.x, a.y * b.y, a.z * b.z);
-		}
-
-		public static float Angle(Vector3 from, Vector3 to)
-		{
-			return Mathf.Acos(Mathf.Clamp(Dot(from.normalized, to.normalized), -1f, 1f)) * Mathf.Rad2Deg;
 		}
 
 		public static Vector3 operator +(Vector3 a, Vector3 b) { return new Vector3(a.x + b.x, a.y + b.y, a.z + b.z); }
@@ -213,10 +194,6 @@ namespace UnityEngine
 				}
 				return new Vector3(Mathf.Repeat(anX * Mathf.Rad2Deg, 360f), Mathf.Repeat(aY * Mathf.Rad2Deg, 360f), Mathf.Repeat(aZ * Mathf.Rad2Deg, 360f));
 			}
-			set
-			{
-				this = Euler(value);
-			}
 		}
 
 		public static Quaternion LookRotation(Vector3 forward)
@@ -285,11 +262,6 @@ namespace UnityEngine
 		{
 			float aDot = Mathf.Min(Mathf.Abs(Dot(a, b)), 1f);
 			return aDot > 0.999999f ? 0f : Mathf.Acos(aDot) * 2f * Mathf.Rad2Deg;
-		}
-
-		public static Quaternion Slerp(Quaternion a, Quaternion b, float t)
-		{
-			return SlerpUnclamped(a, b, Mathf.Clamp01(t));
 		}
 
 		static Quaternion SlerpUnclamped(Quaternion a, Quaternion b, float t)
@@ -362,21 +334,14 @@ namespace UnityEngine
 	public static class Mathf
 	{
 		public const float PI = (float)Math.PI;
-		public const float Infinity = float.PositiveInfinity;
-		public const float NegativeInfinity = float.NegativeInfinity;
 		public const float Deg2Rad = PI / 180f;
 		public const float Rad2Deg = 180f / PI;
-		public static readonly float Epsilon = float.Epsilon;
 
 		public static float Abs(float f) { return Math.Abs(f); }
-		public static int Abs(int value) { return Math.Abs(value); }
 		public static float Min(float a, float b) { return a < b ? a : b; }
-		public static int Min(int a, int b) { return a < b ? a : b; }
 		public static float Max(float a, float b) { return a > b ? a : b; }
-		public static int Max(int a, int b) { return a > b ? a : b; }
 		public static float Sign(float f) { return f >= 0f ? 1f : -1f; }
 		public static float Sqrt(float f) { return (float)Math.Sqrt(f); }
-		public static float Pow(float f, float p) { return (float)Math.Pow(f, p); }
 		public static float Sin(float f) { return (float)Math.Sin(f); }
 		public static float Cos(float f) { return (float)Math.Cos(f); }
 		public static float Acos(float f) { return (float)Math.Acos(f); }
@@ -417,11 +382,6 @@ namespace UnityEngine
 			return current + Sign(target - current) * maxDelta;
 		}
 
-		public static bool Approximately(float a, float b)
-		{
-			return Abs(b - a) < Max(1E-06f * Max(Abs(a), Abs(b)), Epsilon * 8f);
-		}
-
 		public static float Repeat(float t, float length)
 		{
 			return t - Floor(t / length) * length;
@@ -435,27 +395,21 @@ namespace UnityEngine
 
 		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime)
 		{
-			return SmoothDamp(current, target, ref currentVelocity, smoothTime, Infinity, Time.deltaTime);
-		}
-
-		public static float SmoothDamp(float current, float target, ref float currentVelocity, float smoothTime, float maxSpeed, float deltaTime)
-		{
+			float aDeltaTime = Time.deltaTime;
 			smoothTime = Max(0.0001f, smoothTime);
 			float anOmega = 2f / smoothTime;
-			float aX = anOmega * deltaTime;
+			float aX = anOmega * aDeltaTime;
 			float anExp = 1f / (1f + aX + 0.48f * aX * aX + 0.235f * aX * aX * aX);
 			float aChange = current - target;
 			float anOriginalTarget = target;
-			float aMaxChange = maxSpeed * smoothTime;
-			aChange = Clamp(aChange, -aMaxChange, aMaxChange);
 			target = current - aChange;
-			float aTemp = (currentVelocity + anOmega * aChange) * deltaTime;
+			float aTemp = (currentVelocity + anOmega * aChange) * aDeltaTime;
 			currentVelocity = (currentVelocity - anOmega * aTemp) * anExp;
 			float aResult = target + (aChange + aTemp) * anExp;
 			if (anOriginalTarget - current > 0f == aResult > anOriginalTarget)
 			{
 				aResult = anOriginalTarget;
-				currentVelocity = deltaTime > 0f ? (aResult - anOriginalTarget) / deltaTime : 0f;
+				currentVelocity = 0f;
 			}
 			return aResult;
 		}
@@ -482,12 +436,10 @@ namespace UnityEngine
 
 		public static Color red { get { return new Color(1, 0, 0, 1); } }
 		public static Color green { get { return new Color(0, 1, 0, 1); } }
-		public static Color blue { get { return new Color(0, 0, 1, 1); } }
 		public static Color white { get { return new Color(1, 1, 1, 1); } }
 		public static Color black { get { return new Color(0, 0, 0, 1); } }
 		public static Color yellow { get { return new Color(1, 0.921568632f, 0.0156862754f, 1); } }
 		public static Color gray { get { return new Color(0.5f, 0.5f, 0.5f, 1); } }
-		public static Color clear { get { return new Color(0, 0, 0, 0); } }
 
 		public static Color Lerp(Color a, Color b, float t)
 		{
@@ -495,8 +447,6 @@ namespace UnityEngine
 			return new Color(a.r + (b.r - a.r) * t, a.g + (b.g - a.g) * t, a.b + (b.b - a.b) * t, a.a + (b.a - a.a) * t);
 		}
 
-		public static Color operator *(Color a, float d) { return new Color(a.r * d, a.g * d, a.b * d, a.a * d); }
-		public static Color operator *(Color a, Color b) { return new Color(a.r * b.r, a.g * b.g, a.b * b.b, a.a * b.a); }
 		public static bool operator ==(Color lhs, Color rhs) { return lhs.r == rhs.r && lhs.g == rhs.g && lhs.b == rhs.b && lhs.a == rhs.a; }
 		public static bool operator !=(Color lhs, Color rhs) { return !(lhs == rhs); }
 
@@ -522,11 +472,6 @@ namespace UnityEngine
 			y = top;
 			width = theWidth;
 			height = theHeight;
-		}
-
-		public override string ToString()
-		{
-			return string.Format(CultureInfo.InvariantCulture, "(x:{0:F2}, y:{1:F2}, width:{2:F2}, height:{3:F2})", x, y, width, height);
 		}
 	}
 }

@@ -25,11 +25,6 @@ namespace UnityEngine
 			return itsNextID++;
 		}
 
-		public int GetInstanceID()
-		{
-			return itsID;
-		}
-
 		public override string ToString()
 		{
 			return name + " (" + GetType().Name + ")";
@@ -127,8 +122,6 @@ namespace UnityEngine
 					if (aComponent is Transform)
 						continue;
 					CopyFields(aComponent, aMap[aComponent], typeof(Component), aMap);
-					if (aComponent is Behaviour)
-						((Behaviour)aMap[aComponent]).itsEnabled = ((Behaviour)aComponent).itsEnabled;
 				}
 			}
 			foreach (GameObject aSource in aSources)
@@ -152,11 +145,7 @@ namespace UnityEngine
 				return aFields;
 			List<FieldInfo> aList = new List<FieldInfo>();
 			for (Type aType = theType; aType != null && aType != theStop && aType != typeof(object); aType = aType.BaseType)
-			{
-				if (aType == typeof(Behaviour) || aType == typeof(MonoBehaviour))
-					continue;
 				aList.AddRange(aType.GetFields(BindingFlags.Instance | BindingFlags.Public | BindingFlags.NonPublic | BindingFlags.DeclaredOnly));
-			}
 			aFields = aList.ToArray();
 			itsFields[theType] = aFields;
 			return aFields;

@@ -7,11 +7,11 @@ namespace UnityEngine
 {
 	public static class PlayerPrefs
 	{
-		static Dictionary<string, object> itsValues;
+		static Dictionary<string, int> itsValues;
 		static string itsPath;
 
 		// read again when the data folder changes or after Frame.Clear
-		static Dictionary<string, object> Values
+		static Dictionary<string, int> Values
 		{
 			get
 			{
@@ -19,14 +19,14 @@ namespace UnityEngine
 				if (itsValues != null && aPath == itsPath)
 					return itsValues;
 				itsPath = aPath;
-				itsValues = new Dictionary<string, object>();
+				itsValues = new Dictionary<string, int>();
 				if (File.Exists(aPath))
 				{
 					foreach (string aLine in File.ReadAllLines(aPath))
 					{
 						string[] aParts = aLine.Split('\t');
-						if (aParts.Length == 3)
-							itsValues[Unescape(aParts[0])] = aParts[1] == "i" ? (object)int.Parse(aParts[2]) : Unescape(aParts[2]);
+						if (aParts.Length == 3 && aParts[1] == "i")
+							itsValues[aParts[0]] = int.Parse(aParts[2]);
 					}
 				}
 				return itsValues;
@@ -40,23 +40,11 @@ namespace UnityEngine
 
 		public static int GetInt(string key, int defaultValue = 0)
 		{
-			object aValue;
-			return Values.TryGetValue(key, out aValue) && aValue is int ? (int)aValue : defaultValue;
+			int aValue;
+			return Values.TryGetValue(key, out aValue) ? aValue : defaultValue;
 		}
 
 		public static void SetInt(string key, int value)
-		{
-			Values[key] = value;
-			Write();
-		}
-
-		public static string GetString(string key, string defaultValue = "")
-		{
-			object aValue;
-			return Values.TryGetValue(key, out aValue) && aValue is string ? (string)aValue : defaultValue;
-		}
-
-		public static void SetString(string key, string value)
 		{
 			Values[key] = value;
 			Write();
@@ -67,39 +55,12 @@ namespace UnityEngine
 			return Values.ContainsKey(key);
 		}
 
-		public static void DeleteAll()
-		{
-			Values.Clear();
-			Write();
-		}
-
 		static void Write()
 		{
 			StringBuilder aText = new StringBuilder();
-			foreach (KeyValuePair<string, object> anEntry in itsValues)
-				aText.Append(Escape(anEntry.Key)).Append(anEntry.Value is int ? "\ti\t" : "\ts\t").Append(Escape(anEntry.Value.ToString())).Append('\n');
+			foreach (KeyValuePair<string, int> anEntry in itsValues)
+				aText.Append(anEntry.Key).Append("\ti\t").Append(anEntry.Value).Append('\n');
 			File.WriteAllText(itsPath, aText.ToString());
-		}
-
-		static string Escape(string theText)
-		{
-			return theText.Replace("\\", "\\\\").Replace("\t", "\\t").Replace("\n", "\\n").Replace("\r", "\\r");
-		}
-
-		static string Unescape(string theText)
-		{
-			StringBuilder aText = new StringBuilder();
-			for (int i = 0; i < theText.Length; i++)
-			{
-				char aChar = theText[i];
-				if (aChar == '\\' && i + 1 < theText.Length)
-				{
-					i++;
-					aChar = theText[i] == 't' ? '\t' : theText[i] == 'n' ? '\n' : theText[i] == 'r' ? '\r' : theText[i];
-				}
-				aText.Append(aChar);
-			}
-			return aText.ToString();
 		}
 	}
 }

@@ -1,6 +1,4 @@
 // Stand-in for the engine's rendering types (renderers, materials, textures, camera, lights, particles): state holders, nothing is drawn.
-using System;
-using System.Collections.Generic;
 using System.IO;
 using System.IO.Compression;
 
@@ -22,8 +20,6 @@ namespace UnityEngine
 		Color itsColor = Color.white;
 		Texture itsMainTexture;
 		int itsRenderQueue = 2000;
-		Dictionary<string, Vector2> itsTextureOffsets = new Dictionary<string, Vector2>();
-		Dictionary<string, Vector2> itsTextureScales = new Dictionary<string, Vector2>();
 		/// The renderer this material is the per-renderer copy of (null for a shared material).
 		internal Renderer itsOwner;
 
@@ -39,8 +35,6 @@ namespace UnityEngine
 			itsColor = theSource.itsColor;
 			itsMainTexture = theSource.itsMainTexture;
 			itsRenderQueue = theSource.itsRenderQueue;
-			itsTextureOffsets = new Dictionary<string, Vector2>(theSource.itsTextureOffsets);
-			itsTextureScales = new Dictionary<string, Vector2>(theSource.itsTextureScales);
 			name = theSource.name;
 		}
 
@@ -51,24 +45,10 @@ namespace UnityEngine
 
 		public void SetTextureOffset(string propertyName, Vector2 offset)
 		{
-			itsTextureOffsets[propertyName] = offset;
-		}
-
-		public Vector2 GetTextureOffset(string propertyName)
-		{
-			Vector2 anOffset;
-			return itsTextureOffsets.TryGetValue(propertyName, out anOffset) ? anOffset : Vector2.zero;
 		}
 
 		public void SetTextureScale(string propertyName, Vector2 scale)
 		{
-			itsTextureScales[propertyName] = scale;
-		}
-
-		public Vector2 GetTextureScale(string propertyName)
-		{
-			Vector2 aScale;
-			return itsTextureScales.TryGetValue(propertyName, out aScale) ? aScale : Vector2.one;
 		}
 	}
 
@@ -112,38 +92,18 @@ namespace UnityEngine
 
 	public class LineRenderer : Renderer
 	{
-		List<Vector3> itsPositions = new List<Vector3>();
-		float itsStartWidth = 1f;
-		float itsEndWidth = 1f;
-		bool itsUseWorldSpace = true;
-
-		public bool useWorldSpace { get { return itsUseWorldSpace; } set { itsUseWorldSpace = value; } }
-		public float startWidth { get { return itsStartWidth; } }
-		public float endWidth { get { return itsEndWidth; } }
-		public int positionCount { get { return itsPositions.Count; } }
+		public bool useWorldSpace { get; set; } = true;
 
 		public void SetVertexCount(int count)
 		{
-			while (itsPositions.Count > count)
-				itsPositions.RemoveAt(itsPositions.Count - 1);
-			while (itsPositions.Count < count)
-				itsPositions.Add(Vector3.zero);
 		}
 
 		public void SetPosition(int index, Vector3 position)
 		{
-			itsPositions[index] = position;
-		}
-
-		public Vector3 GetPosition(int index)
-		{
-			return itsPositions[index];
 		}
 
 		public void SetWidth(float start, float end)
 		{
-			itsStartWidth = start;
-			itsEndWidth = end;
 		}
 	}
 
@@ -181,8 +141,6 @@ namespace UnityEngine
 			itsHeight = height;
 			itsFormat = format;
 		}
-
-		public TextureFormat format { get { return itsFormat; } }
 
 		public void ReadPixels(Rect source, int destX, int destY)
 		{
@@ -325,13 +283,7 @@ namespace UnityEngine
 
 	public static class Gizmos
 	{
-		public static Color color { get; set; }
-
 		public static void DrawIcon(Vector3 center, string name)
-		{
-		}
-
-		public static void DrawLine(Vector3 from, Vector3 to)
 		{
 		}
 	}

@@ -137,13 +137,6 @@ namespace UnityEngine
 			position = position + TransformDirection(translation);
 		}
 
-		public int childCount { get { return itsChildren.Count; } }
-
-		public Transform GetChild(int index)
-		{
-			return itsChildren[index];
-		}
-
 		public IEnumerator GetEnumerator()
 		{
 			return itsChildren.ToArray().GetEnumerator();
