@@ -1,23 +1,9 @@
 using System.Text.RegularExpressions;
-using UnityEngine;
 using Xunit;
 using GameMode = BFGameController.GameMode;
 
 public class ArcadeTests
 {
-	static BFSimulator Simulator
-	{
-		get { return KGFAccessor.GetObject<BFSimulator>(); }
-	}
-
-	static void StartArcade(Play thePlay, string theType)
-	{
-		thePlay.Do("click ButtonMenuPlay", "click ButtonMenuArcade" + theType);
-		Assert.Equal(GameMode.PreGame, thePlay.Mode);
-		thePlay.Do("click ButtonPreGameContinue");
-		Assert.Equal(GameMode.InGame, thePlay.Mode);
-	}
-
 	[Fact]
 	public void ArcadeButtonsShowTheModeInfoUnlessItsPurchaseIsRecorded()
 	{
@@ -35,7 +21,7 @@ public class ArcadeTests
 			Assert.Equal(GameMode.MenuPlay, aPlay.Mode);
 		}
 		// While the store's purchase list has not arrived, and where billing is missing, the billing screens come first.
-		BFInventory aInventory = KGFAccessor.GetObject<BFInventory>();
+		BFInventory aInventory = Steps.Inventory;
 		typeof(BFInventory).GetField("itsGoolgePurchaseList", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Instance).SetValue(aInventory, null);
 		aPlay.Do("click ButtonMenuArcadeRun");
 		Assert.Equal(GameMode.BillingNotReady, aPlay.Mode);
@@ -57,13 +43,12 @@ public class ArcadeTests
 	{
 		Steps.ClearPurchases();
 		GoogleIAB.RecordPurchaseForTest("mode_arcade");
-		Play aPlay = new Play();
-		Steps.TutorialsOff(aPlay);
+		Play aPlay = Steps.TutorialsOff();
 		foreach (string aType in new[] { "Mix", "Fight" })
 		{
-			StartArcade(aPlay, aType);
+			Steps.StartArcade(aPlay, aType);
 			string aOut = aPlay.Do("key Space", "wait 10");
-			Assert.Equal(aType == "Mix", Simulator.itsEnemyStarted);
+			Assert.Equal(aType == "Mix", Steps.Simulator.itsEnemyStarted);
 			Assert.Equal(aType == "Fight", aOut.Contains("Start combat mode with :"));
 			aPlay.Do("key Space", "key Escape", "click ButtonMenuPauseExit");
 		}
@@ -76,22 +61,21 @@ public class ArcadeTests
 		GoogleIAB.RecordPurchaseForTest("mode_arcade");
 		PlayGameServices.unlockedAchievements.Clear();
 		PlayGameServices.submittedScores.Clear();
-		Play aPlay = new Play();
-		Steps.TutorialsOff(aPlay);
-		StartArcade(aPlay, "Run");
+		Play aPlay = Steps.TutorialsOff();
+		Steps.StartArcade(aPlay, "Run");
 		aPlay.Do("key Space");
-		float aSpeed = Simulator.itsSpeedRun;
+		float aSpeed = Steps.Simulator.itsSpeedRun;
 		string aOut = "";
-		while (Simulator.GetCurrentTileIndex() < 40)
+		while (Steps.Simulator.GetCurrentTileIndex() < 40)
 		{
 			aOut += aPlay.Do("wait 5");
-			Assert.True(Simulator.GetCurrentTileIndex() >= 40 || Simulator.itsSpeedRun == aSpeed);
+			Assert.True(Steps.Simulator.GetCurrentTileIndex() >= 40 || Steps.Simulator.itsSpeedRun == aSpeed);
 		}
 		aOut += aPlay.Do("wait 0.1");
-		Assert.Equal(aSpeed + 5, Simulator.itsSpeedRun);
+		Assert.Equal(aSpeed + 5, Steps.Simulator.itsSpeedRun);
 		Assert.DoesNotContain("Start combat mode with :", aOut);
 		Assert.Equal(GameMode.InGame, aPlay.Mode);
-		int aTile = Simulator.GetCurrentTileIndex();
+		int aTile = Steps.Simulator.GetCurrentTileIndex();
 		Assert.InRange(Regex.Matches(aOut, "save_arcade.txt / ").Count, aTile - 1, aTile);
 		Assert.Contains("CgkIw4CO8-QPEAIQMA", PlayGameServices.unlockedAchievements);
 		Assert.Contains(PlayGameServices.submittedScores, aScore => aScore.StartsWith("CgkIw4CO8-QPEAIQBQ "));
@@ -102,10 +86,9 @@ public class ArcadeTests
 	{
 		Steps.ClearPurchases();
 		GoogleIAB.RecordPurchaseForTest("mode_arcade");
-		Play aPlay = new Play();
-		Steps.TutorialsOff(aPlay);
-		StartArcade(aPlay, "Mix");
-		Steps.WaitFor(aPlay, GameMode.DeadArcadeReanimate, 60);
+		Play aPlay = Steps.TutorialsOff();
+		Steps.StartArcade(aPlay, "Mix");
+		Steps.Until(aPlay, GameMode.DeadArcadeReanimate, 60);
 		Assert.True(Steps.Active("ButtonReanimateOK") && Steps.Active("ButtonReanimateBuy") && !Steps.Active("ButtonReanimateYes"));
 		Assert.Equal("YOU NEED 5000 COINS TO CONTINUE.", Steps.Get<UILabel>("LabelInfo").text);
 		aPlay.Do("wait 4.9");
@@ -115,21 +98,21 @@ public class ArcadeTests
 		Assert.Equal(GameMode.DeadArcade, aPlay.Mode);
 		aPlay.Do("click ButtonMenuPauseExit");
 
-		StartArcade(aPlay, "Mix");
-		KGFAccessor.GetObject<BFInventory>().SetCoins(5200);
-		Steps.WaitFor(aPlay, GameMode.DeadArcadeReanimate, 60);
-		int aTile = Simulator.GetCurrentTileIndex();
+		Steps.StartArcade(aPlay, "Mix");
+		Steps.Inventory.SetCoins(5200);
+		Steps.Until(aPlay, GameMode.DeadArcadeReanimate, 60);
+		int aTile = Steps.Simulator.GetCurrentTileIndex();
 		aPlay.Do("click ButtonReanimateYes");
 		Assert.Equal(GameMode.PreIngameCountdown, aPlay.Mode);
-		Assert.Equal(200, KGFAccessor.GetObject<BFInventory>().GetCoins());
-		Steps.WaitFor(aPlay, GameMode.InGame, 2);
-		Assert.Equal(aTile, Simulator.GetCurrentTileIndex());
+		Assert.Equal(200, Steps.Inventory.GetCoins());
+		Steps.Until(aPlay, GameMode.InGame, 2);
+		Assert.Equal(aTile, Steps.Simulator.GetCurrentTileIndex());
 		aPlay.Do("wait 1", "key Escape", "click ButtonMenuPauseExit");
-		int aCoins = KGFAccessor.GetObject<BFInventory>().GetCoins();
+		int aCoins = Steps.Inventory.GetCoins();
 
 		aPlay = new Play(aPlay.itsDataPath);
 		aPlay.Do("wait 1");
-		StartArcade(aPlay, "Mix");
-		Assert.Equal(aCoins, KGFAccessor.GetObject<BFInventory>().GetCoins());
+		Steps.StartArcade(aPlay, "Mix");
+		Assert.Equal(aCoins, Steps.Inventory.GetCoins());
 	}
 }

@@ -55,4 +55,12 @@ public class EditorTests
 		Assert.Contains("link 0,2 Forward -> 0,5", aOut);
 		Assert.Contains("connections: 1", aOut);
 	}
+
+	[Fact]
+	public void EditorCameraPansAndZooms()
+	{
+		string aOut = Run(Path.Combine(Play.NewDataPath(), "level.txt"), "mouse 640 360", "button 2 down", "mouse 704 424", "button 2 up",
+			"axis Mouse ScrollWheel 0.5", "axis Mouse ScrollWheel 0", "wait 1", "screen");
+		Assert.Contains("camera: -1.28,-0.28 size 5", aOut);
+	}
 }

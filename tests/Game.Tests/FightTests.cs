@@ -18,15 +18,15 @@ public class FightTests
 	// Attacks whenever the runner is free, until theCondition holds.
 	static string AttackUntil(Play thePlay, System.Func<bool> theCondition)
 	{
-		return Story.Until(thePlay, () => { if (thePlay.Mode == GameMode.InGame && Story.Runner.GetActiveAction() == BFActionType.None) thePlay.Do("key UpArrow"); return theCondition(); });
+		return Steps.Until(thePlay, () => { if (thePlay.Mode == GameMode.InGame && Steps.Runner.GetActiveAction() == BFActionType.None) thePlay.Do("key UpArrow"); return theCondition(); });
 	}
 
 	// Saves at the save point and goes into the near fight, past its attack hint with one attack.
 	static Play NearFight()
 	{
-		Play aPlay = Story.ToSaveQuestion();
+		Play aPlay = Steps.ToSaveQuestion();
 		aPlay.Do("click ButtonSaveYes");
-		Story.Until(aPlay, () => aPlay.Mode == GameMode.Tutorial);
+		Steps.Until(aPlay, GameMode.Tutorial);
 		Assert.True(BFGameController.GetCombatMode());
 		Assert.Equal(BFEnemy.CombatDistance.Near, Enemy().itsCombatDistance);
 		aPlay.Do("key UpArrow");
@@ -38,7 +38,7 @@ public class FightTests
 	{
 		Play aPlay = NearFight();
 		AttackUntil(aPlay, () => aPlay.Mode == GameMode.CutsceneEnemyDeath);
-		Story.Until(aPlay, () => aPlay.Mode == GameMode.Tutorial);
+		Steps.Until(aPlay, GameMode.Tutorial);
 		Assert.Equal(BFEnemy.CombatDistance.Far, Enemy().itsCombatDistance);
 		aPlay.Do("key UpArrow");
 		return aPlay;
@@ -48,7 +48,7 @@ public class FightTests
 	public void LandedAttacksLowerTheEnemyBarAndAWinPlaysTheDeathCutsceneThenTheRunResumes()
 	{
 		Play aPlay = NearFight();
-		Transform aBar = Story.Find("HealthBarOtherForeground").transform;
+		Transform aBar = Steps.Find("HealthBarOtherForeground").transform;
 		float aWidth = aBar.localScale.x;
 		AttackUntil(aPlay, () => Enemies.GetHealthEnemy() < Enemies.GetMaxHealthEnemy());
 		aPlay.Do("wait 0.1");
@@ -62,38 +62,38 @@ public class FightTests
 		Assert.False(BFGameController.GetCombatMode());
 		Assert.Contains("RESUMED:music_world0", aOut);
 		Assert.Equal("1;0", Enemies.Serialize());
-		int aTile = Story.Simulator.GetCurrentTileIndex();
-		Story.UntilTile(aPlay, aTile + 1);
+		int aTile = Steps.Simulator.GetCurrentTileIndex();
+		Steps.UntilTile(aPlay, aTile + 1);
 	}
 
 	[Fact]
 	public void EnemyAttacksHurtUnlessEvaded()
 	{
 		Play aPlay = NearFight();
-		int aHealth = Story.Runner.GetHealth();
-		Story.Until(aPlay, () => Enemy().GetActiveAction() == BFActionType.Attack);
+		int aHealth = Steps.Runner.GetHealth();
+		Steps.Until(aPlay, () => Enemy().GetActiveAction() == BFActionType.Attack);
 		// Until the first win an enemy attack runs slowed (0.3): 1.5 s is half-way to its hit.
 		aPlay.Do("wait 1.5", "key DownArrow");
-		Assert.Equal(BFActionType.Evade, Story.Runner.GetActiveAction());
+		Assert.Equal(BFActionType.Evade, Steps.Runner.GetActiveAction());
 		aPlay.Do("wait 0.5");
-		Assert.Equal(aHealth, Story.Runner.GetHealth());
-		Story.Until(aPlay, () => Story.Runner.GetHealth() < aHealth);
-		Assert.Equal(aHealth - 1, Story.Runner.GetHealth());
+		Assert.Equal(aHealth, Steps.Runner.GetHealth());
+		Steps.Until(aPlay, () => Steps.Runner.GetHealth() < aHealth);
+		Assert.Equal(aHealth - 1, Steps.Runner.GetHealth());
 	}
 
 	[Fact]
 	public void LosingAFightEndsAtTheDeathScreenAndContinueReturnsToTheSavePoint()
 	{
 		Play aPlay = NearFight();
-		int aSavedTile = Story.Simulator.GetCurrentTileIndex() - 1;
-		Story.Until(aPlay, () => aPlay.Mode == GameMode.Dying);
-		Assert.Equal(0, Story.Runner.GetHealth());
+		int aSavedTile = Steps.Simulator.GetCurrentTileIndex() - 1;
+		Steps.Until(aPlay, GameMode.Dying);
+		Assert.Equal(0, Steps.Runner.GetHealth());
 		aPlay.Do("wait 2.5");
 		Assert.Equal(GameMode.Dead, aPlay.Mode);
 		aPlay.Do("click ButtonMenuContinue");
 		Assert.Equal(GameMode.PreGame, aPlay.Mode);
-		Assert.Equal(aSavedTile, Story.Simulator.GetCurrentTileIndex());
-		Assert.Equal(Story.Runner.GetHealthMax(), Story.Runner.GetHealth());
+		Assert.Equal(aSavedTile, Steps.Simulator.GetCurrentTileIndex());
+		Assert.Equal(Steps.Runner.GetHealthMax(), Steps.Runner.GetHealth());
 		aPlay.Do("click ButtonPreGameContinue", "wait 1");
 		Assert.Equal(GameMode.InGame, aPlay.Mode);
 	}
@@ -101,29 +101,29 @@ public class FightTests
 	[Fact]
 	public void KillShotKillsAtOnceAndIsUsedUp()
 	{
-		Play aPlay = Story.ToSaveQuestion();
-		Story.Inventory.AddItem("one_hit_kill", 1);
+		Play aPlay = Steps.ToSaveQuestion();
+		Steps.Inventory.AddItem("one_hit_kill", 1);
 		aPlay.Do("click ButtonSaveYes");
-		Story.Until(aPlay, () => aPlay.Mode == GameMode.Tutorial);
+		Steps.Until(aPlay, GameMode.Tutorial);
 		string aOut = aPlay.Do("key UpArrow", "wait 0.5");
 		Assert.Contains("PLAY NEW:one_hit_kill", aOut);
 		Assert.Equal(GameMode.CutsceneEnemyDeath, aPlay.Mode);
-		Assert.False(Story.Inventory.HasKillShot());
+		Assert.False(Steps.Inventory.HasKillShot());
 	}
 
 	[Fact]
 	public void ShieldStopsProjectileDamage()
 	{
 		Play aPlay = FarFight();
-		int aHealth = Story.Runner.GetHealth();
+		int aHealth = Steps.Runner.GetHealth();
 		aPlay.Do("wait 6");
-		Assert.True(Story.Runner.GetHealth() < aHealth);
+		Assert.True(Steps.Runner.GetHealth() < aHealth);
 
 		aPlay = FarFight();
-		Story.Inventory.AddItem("shield_big", 1);
-		aHealth = Story.Runner.GetHealth();
+		Steps.Inventory.AddItem("shield_big", 1);
+		aHealth = Steps.Runner.GetHealth();
 		aPlay.Do("wait 6");
-		Assert.Equal(aHealth, Story.Runner.GetHealth());
+		Assert.Equal(aHealth, Steps.Runner.GetHealth());
 	}
 
 	[Fact]
@@ -131,18 +131,18 @@ public class FightTests
 	{
 		Play aPlay = NearFight();
 		aPlay.Do("wait 0.1");
-		int aHealth = Story.Runner.GetHealth();
-		int aStamina = Story.Runner.GetStamina();
+		int aHealth = Steps.Runner.GetHealth();
+		int aStamina = Steps.Runner.GetStamina();
 		string aOut = aPlay.Do("click ButtonSpeed");
 		Match aDice = Regex.Match(aOut, @"DICE:([0-9.E-]+)<0\.5");
 		Assert.True(aDice.Success, aOut);
 		bool aLost = float.Parse(aDice.Groups[1].Value, CultureInfo.InvariantCulture) < 0.5f;
-		Assert.Equal(aLost ? aHealth - 1 : aHealth, Story.Runner.GetHealth());
-		Assert.Equal(aLost ? aStamina - 1 : aStamina, Story.Runner.GetStamina());
+		Assert.Equal(aLost ? aHealth - 1 : aHealth, Steps.Runner.GetHealth());
+		Assert.Equal(aLost ? aStamina - 1 : aStamina, Steps.Runner.GetStamina());
 		Assert.False(BFGameController.GetCombatMode());
 		Assert.Equal(GameMode.InGame, aPlay.Mode);
-		int aTile = Story.Simulator.GetCurrentTileIndex();
-		Story.UntilTile(aPlay, aTile + 1);
+		int aTile = Steps.Simulator.GetCurrentTileIndex();
+		Steps.UntilTile(aPlay, aTile + 1);
 		Assert.Equal(GameMode.InGame, aPlay.Mode);
 	}
 }

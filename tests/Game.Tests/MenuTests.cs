@@ -32,19 +32,12 @@ public class MenuTests
 	[Fact]
 	public void SettingsPersistAcrossRestartAndChangeTheGame()
 	{
-		Play aPlay = new Play();
-		Steps.StartStory(aPlay);
+		Play aPlay = Steps.NewRun();
 		Assert.True(Steps.Active("MenuIngame") && !Steps.Active("MenuIngameLeftHand"));
 		Assert.Contains("mode: Tutorial", aPlay.Do("wait 10"));
 
 		aPlay = new Play(aPlay.itsDataPath);
 		aPlay.Do("wait 1", "click ButtonSettingsOpen", "click ButtonSettingsLeftHand", "click ButtonSettingsTutorials", "click ButtonSettingsOK");
-		KGFSoundManager aSound = KGFAccessor.GetObject<KGFSoundManager>();
-		aPlay.Do("click ButtonSettingsOpen");
-		Steps.Get<UISlider>("SliderMusic").sliderValue = 0.25f;
-		Steps.Get<UISlider>("SliderSFX").sliderValue = 0.5f;
-		Assert.Equal(0.25f, aSound.GetVolume(KGFSoundManager.KGFAudioType.Music));
-		Assert.Equal(0.5f, aSound.GetVolume(KGFSoundManager.KGFAudioType.SFX));
 
 		aPlay = new Play(aPlay.itsDataPath);
 		aPlay.Do("wait 1", "click ButtonSettingsOpen");
@@ -52,7 +45,7 @@ public class MenuTests
 		Assert.Contains("ButtonSettingsLeftHand: [x]", aScreen);
 		Assert.Contains("ButtonSettingsTutorials: [ ]", aScreen);
 		aPlay.Do("click ButtonSettingsOK");
-		Steps.StartStory(aPlay, false);
+		Steps.NewRun(aPlay);
 		Assert.True(Steps.Active("MenuIngameLeftHand") && !Steps.Active("MenuIngame"));
 		Assert.DoesNotContain("mode: Tutorial", aPlay.Do("wait 10"));
 	}
@@ -60,14 +53,12 @@ public class MenuTests
 	[Fact]
 	public void PauseCountsDownOnContinueAndSavesOnExit()
 	{
-		Play aPlay = new Play();
-		Steps.TutorialsOff(aPlay);
-		Steps.StartStory(aPlay, false);
+		Play aPlay = Steps.NewRun(Steps.TutorialsOff());
 		aPlay.Do("key Space", "wait 1", "key Escape");
 		Assert.Equal(GameMode.MenuPause, aPlay.Mode);
-		float aDistance = Steps.Distance();
+		float aDistance = Steps.Controller.GetDistance();
 		aPlay.Do("wait 1");
-		Assert.Equal(aDistance, Steps.Distance());
+		Assert.Equal(aDistance, Steps.Controller.GetDistance());
 
 		aPlay.Do("click ButtonMenuPauseContinue");
 		string aCounts = "";
@@ -81,13 +72,13 @@ public class MenuTests
 		Assert.Equal("321", aCounts);
 		Assert.Equal(GameMode.InGame, aPlay.Mode);
 		aPlay.Do("wait 3");
-		Assert.True(Steps.Distance() > aDistance);
+		Assert.True(Steps.Controller.GetDistance() > aDistance);
 
 		aPlay.Do("click ButtonMenuOpen", "click ButtonMenuPauseSettings");
 		Assert.Equal(GameMode.Settings, aPlay.Mode);
 		aPlay.Do("click ButtonSettingsOK");
 		Assert.Equal(GameMode.MenuPause, aPlay.Mode);
-		int aCoins = KGFAccessor.GetObject<BFInventory>().GetCoins();
+		int aCoins = Steps.Inventory.GetCoins();
 		aPlay.Do("click ButtonMenuPauseExit");
 		Assert.Equal(GameMode.Main, aPlay.Mode);
 		string aSave = File.ReadAllLines(Path.Combine(aPlay.itsDataPath, "save_story_inventory.txt"))[2];
@@ -97,22 +88,20 @@ public class MenuTests
 	[Fact]
 	public void DailyCoinsGrowPerConsecutiveDayAndResetAfterAGap()
 	{
-		Play aPlay = new Play();
-		Steps.TutorialsOff(aPlay);
-		Steps.StartStory(aPlay, false);
+		Play aPlay = Steps.NewRun(Steps.TutorialsOff());
 		aPlay.Do("click ButtonDebugNext");
-		int aCoins = KGFAccessor.GetObject<BFInventory>().GetCoins();
+		int aCoins = Steps.Inventory.GetCoins();
 		string aPath = aPlay.itsDataPath;
 
-		Steps.SetPref(aPath, "DailyCoinsDate", Steps.Day(-1));
-		Steps.SetPref(aPath, "DailyCoinsLevel", 4);
-		Steps.SetPref(aPath, "DailyCoinsNotificationID", 77);
+		SetPref(aPath, "DailyCoinsDate", Day(-1));
+		SetPref(aPath, "DailyCoinsLevel", 4);
+		SetPref(aPath, "DailyCoinsNotificationID", 77);
 		EtceteraAndroid.scheduledNotifications.Clear();
 		EtceteraAndroid.scheduledNotifications.Add(77);
 		aPlay = new Play(aPath);
 		aPlay.Do("wait 1");
 		Assert.Equal(GameMode.DailyCoins, aPlay.Mode);
-		Assert.Equal(new[] { "+300 #", "+400 #", "+500 #" }, Steps.DailyLabels());
+		Assert.Equal(new[] { "+300 #", "+400 #", "+500 #" }, DailyLabels());
 		Assert.Equal(new[] { PlayerPrefs.GetInt("DailyCoinsNotificationID") }, EtceteraAndroid.scheduledNotifications.ToArray());
 		Assert.NotEqual(77, PlayerPrefs.GetInt("DailyCoinsNotificationID"));
 		aPlay.Do("click ButtonDailyCoinsOK");
@@ -122,18 +111,18 @@ public class MenuTests
 		aPlay.Do("wait 1");
 		Assert.Equal(GameMode.Main, aPlay.Mode);
 
-		Steps.SetPref(aPath, "DailyCoinsDate", Steps.Day(-1));
+		SetPref(aPath, "DailyCoinsDate", Day(-1));
 		aPlay = new Play(aPath);
 		aPlay.Do("wait 1");
-		Assert.Equal(new[] { "+500 #", "+500 #", "+500 #" }, Steps.DailyLabels());
+		Assert.Equal(new[] { "+500 #", "+500 #", "+500 #" }, DailyLabels());
 
-		Steps.SetPref(aPath, "DailyCoinsDate", Steps.Day(-3));
+		SetPref(aPath, "DailyCoinsDate", Day(-3));
 		aPlay = new Play(aPath);
 		aPlay.Do("wait 1");
-		Assert.Equal(new[] { "", "+100 #", "+200 #" }, Steps.DailyLabels());
+		Assert.Equal(new[] { "", "+100 #", "+200 #" }, DailyLabels());
 		Assert.False(Steps.Active("LabelYesterday"));
 		aPlay.Do("click ButtonDailyCoinsOK", "click ButtonMenuPlay", "click ButtonMenuPlayStory", "click ButtonMenuContinue");
-		Assert.Equal(aCoins + 400 + 500 + 100, KGFAccessor.GetObject<BFInventory>().GetCoins());
+		Assert.Equal(aCoins + 400 + 500 + 100, Steps.Inventory.GetCoins());
 	}
 
 	[Fact]
@@ -160,12 +149,10 @@ public class MenuTests
 	{
 		PlayGameServices.unlockedAchievements.Clear();
 		PlayGameServices.submittedScores.Clear();
-		Play aPlay = new Play();
-		Steps.TutorialsOff(aPlay);
-		Steps.StartStory(aPlay, false);
+		Play aPlay = Steps.NewRun(Steps.TutorialsOff());
 		typeof(PlayGameServices).GetField("itsSignedIn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		aPlay.Do("key Space");
-		string aOut = Steps.WaitFor(aPlay, GameMode.Summary, 200, "click ButtonSaveNo", 3);
+		string aOut = Steps.Until(aPlay, () => { if (Steps.Active("ButtonSaveNo")) aPlay.Do("click ButtonSaveNo"); return aPlay.Mode == GameMode.Summary; }, 200);
 		Assert.Contains("queuing achievement:story_lv1_0SP", aOut);
 		Assert.Contains("CgkIw4CO8-QPEAIQDg", PlayGameServices.unlockedAchievements);
 		Assert.True(PlayGameServices.isSignedIn());
@@ -183,16 +170,14 @@ public class MenuTests
 	[Fact]
 	public void SharingADeathPostsGrantsCoinsOrAsksForInternet()
 	{
-		Play aPlay = new Play();
-		Steps.TutorialsOff(aPlay);
-		Steps.StartStory(aPlay, false);
-		Steps.WaitFor(aPlay, GameMode.Dead, 60);
-		int aCoins = KGFAccessor.GetObject<BFInventory>().GetCoins();
+		Play aPlay = Steps.NewRun(Steps.TutorialsOff());
+		Steps.Until(aPlay, GameMode.Dead, 60);
+		int aCoins = Steps.Inventory.GetCoins();
 		File.Delete(Path.Combine(aPlay.itsDataPath, "twitter_post.txt"));
 		string aOut = aPlay.Do("click ButtonDeadTwitter", "wait 0.2");
 		Assert.Contains("mode: PleaseWait\nmode: Screenshot", aOut.Replace("\r", ""));
 		Assert.Equal(GameMode.MessagePostOK, aPlay.Mode);
-		Assert.Equal(aCoins + 100, KGFAccessor.GetObject<BFInventory>().GetCoins());
+		Assert.Equal(aCoins + 100, Steps.Inventory.GetCoins());
 		Assert.NotEmpty(File.ReadAllText(Path.Combine(aPlay.itsDataPath, "twitter_post.txt")));
 		Assert.True(File.ReadAllBytes(Path.Combine(aPlay.itsDataPath, "twitter_post.png")).Length > 0);
 		aPlay.Do("click BFGUIMessagePostButton");
@@ -203,86 +188,25 @@ public class MenuTests
 		Assert.Equal(GameMode.MissingInternet, aPlay.Mode);
 		aPlay.Do("click ButtonMissingInternetOK");
 		Assert.Equal(GameMode.Dead, aPlay.Mode);
-		Assert.Equal(aCoins + 100, KGFAccessor.GetObject<BFInventory>().GetCoins());
+		Assert.Equal(aCoins + 100, Steps.Inventory.GetCoins());
 	}
-}
 
-// Steps a player takes, shared by the menu, shop and arcade tests.
-static class Steps
-{
-	public static void TutorialsOff(Play thePlay)
+	static string[] DailyLabels()
 	{
-		thePlay.Do("wait 1", "click ButtonSettingsOpen", "click ButtonSettingsTutorials", "click ButtonSettingsOK");
+		return new string[] { "LabelCoinsYesterday", "LabelCoinsToday", "LabelCoinsTomorrow" }.Select(aName => Steps.Active(aName) ? Steps.Get<UILabel>(aName).text : null).ToArray();
 	}
 
-	// From the main menu into a running story game (a new game when there is no save).
-	public static void StartStory(Play thePlay, bool theLoad = true)
-	{
-		if (theLoad)
-			thePlay.Do("wait 1");
-		thePlay.Do("click ButtonMenuPlay", "click ButtonMenuPlayStory");
-		WaitFor(thePlay, GameMode.Map, 30);
-		thePlay.Do("click ButtonMapOK");
-		WaitFor(thePlay, GameMode.InGame, 30);
-	}
-
-	// Runs the game until theMode, doing theAnswer whenever it is possible; returns what was printed.
-	public static string WaitFor(Play thePlay, GameMode theMode, float theSeconds, string theAnswer = null, float theStep = 0.5f)
-	{
-		string aOut = "";
-		for (float t = 0; t < theSeconds && thePlay.Mode != theMode; t += theStep)
-		{
-			aOut += thePlay.Do("wait " + theStep.ToString(CultureInfo.InvariantCulture));
-			if (theAnswer != null && Active(theAnswer.Split(' ')[1]))
-				aOut += thePlay.Do(theAnswer);
-		}
-		Assert.Equal(theMode, thePlay.Mode);
-		return aOut;
-	}
-
-	public static GameObject Object(string theName)
-	{
-		return Frame.GetAllObjects().Find(aGO => aGO.name == theName && aGO.activeInHierarchy);
-	}
-
-	public static bool Active(string theName)
-	{
-		return Object(theName) != null;
-	}
-
-	public static T Get<T>(string theName) where T : Component
-	{
-		return Object(theName).GetComponent<T>();
-	}
-
-	public static float Distance()
-	{
-		return KGFAccessor.GetObject<BFGameController>().GetDistance();
-	}
-
-	public static string[] DailyLabels()
-	{
-		return new string[] { "LabelCoinsYesterday", "LabelCoinsToday", "LabelCoinsTomorrow" }.Select(aName => Active(aName) ? Get<UILabel>(aName).text : null).ToArray();
-	}
-
-	public static int Day(int theDays)
+	static int Day(int theDays)
 	{
 		return int.Parse(DateTime.Now.AddDays(theDays).ToString("yyyyMMdd", CultureInfo.InvariantCulture));
 	}
 
 	// Writes an int into the data folder's PlayerPrefs file, read at the next start.
-	public static void SetPref(string theDataPath, string theKey, int theValue)
+	static void SetPref(string theDataPath, string theKey, int theValue)
 	{
 		string aFile = Path.Combine(theDataPath, "playerprefs.txt");
 		string[] aLines = File.Exists(aFile) ? File.ReadAllLines(aFile) : new string[0];
 		aLines = aLines.Where(aLine => !aLine.StartsWith(theKey + "\t")).Concat(new[] { theKey + "\ti\t" + theValue }).ToArray();
 		File.WriteAllLines(aFile, aLines);
-	}
-
-	// The billing stand-in's purchase list lasts for the process; each arcade or shop test starts from none.
-	public static void ClearPurchases()
-	{
-		System.Collections.IList aList = (System.Collections.IList)typeof(GoogleIAB).GetField("itsPurchases", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).GetValue(null);
-		aList.Clear();
 	}
 }

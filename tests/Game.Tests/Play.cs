@@ -28,7 +28,7 @@ public class Play
 
 	public static string NewDataPath()
 	{
-		string aPath = Path.Combine(Path.GetTempPath(), "bf-test-" + Guid.NewGuid().ToString("N"));
+		string aPath = Path.Combine(AppContext.BaseDirectory, "testdata", Guid.NewGuid().ToString("N"));
 		Directory.CreateDirectory(aPath);
 		return aPath;
 	}

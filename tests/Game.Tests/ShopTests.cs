@@ -5,52 +5,45 @@ using GameMode = BFGameController.GameMode;
 
 public class ShopTests
 {
-	static BFInventory Inventory
-	{
-		get { return KGFAccessor.GetObject<BFInventory>(); }
-	}
-
 	static bool Listed(string theID)
 	{
-		return Inventory.itsItems.First(anItem => anItem.itsID == theID).itsGUIEntry.gameObject.activeInHierarchy;
+		return Steps.Inventory.itsItems.First(anItem => anItem.itsID == theID).itsGUIEntry.gameObject.activeInHierarchy;
 	}
 
 	static string Equipped(string theID)
 	{
-		UILabel aLabel = Inventory.itsItems.First(anItem => anItem.itsID == theID).itsGUIEntry.itsLabelEquipped;
+		UILabel aLabel = Steps.Inventory.itsItems.First(anItem => anItem.itsID == theID).itsGUIEntry.itsLabelEquipped;
 		return aLabel.gameObject.activeInHierarchy ? aLabel.text : null;
 	}
 
 	[Fact]
 	public void ShopDuringARunFiltersBuysWithCoinsAndResumes()
 	{
-		Play aPlay = new Play();
-		Steps.TutorialsOff(aPlay);
-		Steps.StartStory(aPlay, false);
+		Play aPlay = Steps.NewRun(Steps.TutorialsOff());
 		aPlay.Do("key Space", "wait 7");
-		BFCharacter aCharacter = KGFAccessor.GetObject<BFCharacter>();
+		BFCharacter aCharacter = Steps.Runner;
 		Assert.True(aCharacter.GetStamina() < aCharacter.GetStaminaMax());
 		aPlay.Do("click ButtonIngameInventory");
 		Assert.Equal(GameMode.Shop, aPlay.Mode);
-		float aDistance = Steps.Distance();
+		float aDistance = Steps.Controller.GetDistance();
 		aPlay.Do("wait 3");
-		Assert.Equal(aDistance, Steps.Distance());
+		Assert.Equal(aDistance, Steps.Controller.GetDistance());
 
 		aPlay.Do("click ButtonInventoryCategoryWeapons");
 		Assert.True(Listed("weapon_mace") && !Listed("potion_stamina") && !Listed("mode_arcade") && !Listed("coins_small"));
 		aPlay.Do("click ButtonInventoryCategoryPotions");
 		Assert.True(!Listed("weapon_mace") && Listed("potion_stamina") && Listed("magnet_coins"));
 
-		Inventory.SetCoins(1000);
+		Steps.Inventory.SetCoins(1000);
 		aPlay.Do("click ButtonInventoryBuy_stamina_upgrade", "click ButtonInventoryBuy_potion_stamina");
 		Assert.Equal(GameMode.ShopMoney, aPlay.Mode);
-		Assert.Equal(0, Inventory.GetCoins());
+		Assert.Equal(0, Steps.Inventory.GetCoins());
 		Assert.Equal(4, aCharacter.GetStaminaMax());
 		Assert.True(aCharacter.GetStamina() < 4);
 		aPlay.Do("click ButtonInventoryMoneyOK");
 		Assert.Equal(GameMode.Shop, aPlay.Mode);
 
-		Inventory.SetCoins(10000);
+		Steps.Inventory.SetCoins(10000);
 		aPlay.Do("click ButtonInventoryBuy_potion_stamina", "click ButtonInventoryBuy_magnet_coins");
 		Assert.Equal(4, aCharacter.GetStamina());
 		Assert.Equal("EQUIPPED", Equipped("potion_stamina"));
@@ -62,41 +55,42 @@ public class ShopTests
 		Assert.Equal("EQUIPPED", Equipped("weapon_mace"));
 		aPlay.Do("click ButtonInventoryBuy_weapon_chopper");
 		Assert.False(Listed("weapon_mace"));
-		Assert.Equal(10000 - 100 - 300 - 4000 - 300 - 1500, Inventory.GetCoins());
+		Assert.Equal(10000 - 100 - 300 - 4000 - 300 - 1500, Steps.Inventory.GetCoins());
 
 		aPlay.Do("click ButtonInventoryBack");
 		Assert.Equal(GameMode.PreIngameCountdown, aPlay.Mode);
-		Steps.WaitFor(aPlay, GameMode.InGame, 2);
+		Steps.Until(aPlay, GameMode.InGame, 2);
 		aPlay.Do("wait 6");
-		Assert.InRange(Inventory.itsItems.First(anItem => anItem.itsID == "magnet_coins").itsCount, 0.79f, 0.81f);
+		Assert.InRange(Steps.Inventory.itsItems.First(anItem => anItem.itsID == "magnet_coins").itsCount, 0.79f, 0.81f);
 	}
 
+	// The restore asks the store again, so an unlock bought elsewhere comes back and the others stay locked.
 	[Fact]
-	public void RealMoneyPurchaseFailsUnpaidAndRestoreLeavesItemsLocked()
+	public void RealMoneyPurchaseFailsUnpaidAndRestoreBringsBackOnlyABoughtUnlock()
 	{
 		Steps.ClearPurchases();
-		Play aPlay = new Play();
-		Steps.TutorialsOff(aPlay);
-		Steps.StartStory(aPlay, false);
-		int aCoins = Inventory.GetCoins();
+		Play aPlay = Steps.NewRun(Steps.TutorialsOff());
+		int aCoins = Steps.Inventory.GetCoins();
 		aPlay.Do("click ButtonIngameInventory", "click ButtonInventoryCategoryShop", "click ButtonInventoryBuy_coins_small");
 		Assert.Equal(GameMode.ShopInfo, aPlay.Mode);
 		Assert.Equal("PURCHASE COULD NOT BE COMPLETED", Steps.Get<UILabel>("LabelInfo").text);
 		aPlay.Do("click ButtonInventoryInfoOK");
 		Assert.Equal(GameMode.Shop, aPlay.Mode);
-		Assert.Equal(aCoins, Inventory.GetCoins());
+		Assert.Equal(aCoins, Steps.Inventory.GetCoins());
 
+		GoogleIAB.RecordPurchaseForTest("mode_arcade_run");
+		Assert.False(Steps.Inventory.GetIsPurchased("mode_arcade_run"));
 		aPlay.Do("click ButtonInventoryCategoryGameModes", "click ButtonInventoryRestore", "wait 0.1");
+		Steps.ClearPurchases();
+		Assert.True(Steps.Inventory.GetIsPurchased("mode_arcade_run"));
 		Assert.True(Steps.Active("ButtonInventoryBuy_mode_arcade") && Steps.Active("ButtonInventoryBuy_mode_arcade_mix"));
-		Assert.False(Inventory.GetIsPurchased("mode_arcade"));
+		Assert.False(Steps.Inventory.GetIsPurchased("mode_arcade"));
 	}
 
 	[Fact]
 	public void ShopOpensFromATutorialAndBackResumesTheRun()
 	{
-		Play aPlay = new Play();
-		aPlay.Do("wait 1");
-		Steps.StartStory(aPlay, false);
+		Play aPlay = Steps.NewRun();
 		for (int i = 0; i < 60 && !Steps.Active("ButtonTutorialInventory"); i++)
 			aPlay.Do(aPlay.Mode == GameMode.Tutorial ? "key UpArrow" : "wait 0.5");
 		aPlay.Do("click ButtonTutorialInventory");
@@ -104,6 +98,6 @@ public class ShopTests
 		Assert.True(Steps.Active("ButtonInventoryCategoryWeapons") && Listed("weapon_mace") && Listed("potion_stamina"));
 		aPlay.Do("click ButtonInventoryBack");
 		Assert.Equal(GameMode.PreIngameCountdown, aPlay.Mode);
-		Steps.WaitFor(aPlay, GameMode.InGame, 2);
+		Steps.Until(aPlay, GameMode.InGame, 2);
 	}
 }

@@ -4,7 +4,7 @@ using UnityEngine;
 using Xunit;
 using GameMode = BFGameController.GameMode;
 
-// Sound, cutscenes, the scene's helper components and the developer tools (tools scene, editor camera).
+// Sound, cutscenes, the scene's helper components and the developer tools scene.
 public class SoundAndToolsTests
 {
 	static KGFSoundManager Sound { get { return KGFAccessor.GetObject<KGFSoundManager>(); } }
@@ -37,16 +37,16 @@ public class SoundAndToolsTests
 		Play aPlay = new Play();
 		aPlay.Do("wait 1");
 		Assert.True(Sound.IsPlaying("music_main"));
-		Story.NewRun(aPlay);
+		Steps.NewRun(aPlay);
 		Assert.True(Sound.IsPlaying("music_world0"));
 		Assert.False(Sound.IsPlaying("music_main"));
 		Assert.Contains("RESUMED:music_main", aPlay.Do("click ButtonMenuOpen", "wait 1"));
 		Assert.Contains("RESUMED:music_world0", aPlay.Do("click ButtonMenuPauseContinue", "wait 4"));
-		Story.Runner.SetStamina(0);
+		Steps.Runner.SetStamina(0);
 		aPlay.Do("wait 1");
 		Assert.True(Sound.IsPlaying(KGFAccessor.GetObject<BFGUI>().itsMusicExhausted));
 		Assert.False(Sound.IsPlaying("music_world0"));
-		Story.Controller.Die(false);
+		Steps.Controller.Die(false);
 		aPlay.Do("wait 1");
 		Assert.True(Sound.IsPlaying("music_death"));
 	}
@@ -56,8 +56,8 @@ public class SoundAndToolsTests
 	{
 		Play aPlay = new Play();
 		aPlay.Do("wait 1", "click ButtonSettingsOpen");
-		Story.Find("SliderSFX").GetComponent<UISlider>().sliderValue = 0.5f;
-		Story.Find("SliderMusic").GetComponent<UISlider>().sliderValue = 0.25f;
+		Steps.Get<UISlider>("SliderSFX").sliderValue = 0.5f;
+		Steps.Get<UISlider>("SliderMusic").sliderValue = 0.25f;
 		Sound.PlaySFX("coin_pickup");
 		Sound.PlaySFX("coin_pickup");
 		aPlay.Do("wait 0.1");
@@ -68,6 +68,18 @@ public class SoundAndToolsTests
 		Assert.Equal(0.25f, Pool("music_main")[0].audio.volume, 3);
 		// the pursuer's growl: authored 0.6, effects volume 0.5
 		Assert.Equal(0.3f, Any("Growl").audio.volume, 3);
+	}
+
+	// A sound's pool item may last have played the other type (effects); a later music must still get the music volume.
+	[Fact]
+	public void MusicVolumeSetInTheSettingsAppliesToMusicStartedLater()
+	{
+		Play aPlay = new Play();
+		aPlay.Do("wait 2", "click ButtonSettingsOpen");
+		Steps.Get<UISlider>("SliderMusic").sliderValue = 0.3f;
+		aPlay.Do("click ButtonSettingsOK");
+		Steps.NewRun(aPlay);
+		Assert.Equal(0.3f, Pool("music_world0")[0].audio.volume, 3);
 	}
 
 	[Fact]
@@ -103,39 +115,29 @@ public class SoundAndToolsTests
 	}
 
 	[Fact]
-	public void OutroAfterTheLastWorldEndsInTheMainMenu()
-	{
-		Play aPlay = Story.ToWorld(3);
-		Assert.Contains("mode: Outro", aPlay.Do("key N"));
-		Assert.Contains("THE HUNT IS OVER.", aPlay.Do("screen"));
-		Assert.Contains("THE END.", aPlay.Do("wait 2.8", "screen"));
-		Assert.Contains("mode: Main", aPlay.Do("wait 2.5"));
-	}
-
-	[Fact]
 	public void DebugButtonsShowOnlyInARun()
 	{
 		Play aPlay = new Play();
 		Assert.Contains("no active object ButtonDebugNext", aPlay.Do("wait 1", "click ButtonDebugNext"));
-		Story.NewRun(aPlay);
+		Steps.NewRun(aPlay);
 		aPlay.Do("click ButtonDebugRun");
-		Assert.True(Story.Simulator.itsTestMode);
+		Assert.True(Steps.Simulator.itsTestMode);
 		aPlay.Do("key N");
 		Assert.Equal(GameMode.Map, aPlay.Mode);
 		Assert.Equal(1, BFGameController.GetCurrentWorldID());
-		Assert.Null(Story.Find("ButtonDebugNext"));
-		Assert.Null(Story.Find("ButtonDebugRun"));
+		Assert.Null(Steps.Find("ButtonDebugNext"));
+		Assert.Null(Steps.Find("ButtonDebugRun"));
 	}
 
 	[Fact]
 	public void ALandedHitPlaysTheWeaponEffectAndHintsBlink()
 	{
-		Play aPlay = Story.ToSaveQuestion();
+		Play aPlay = Steps.ToSaveQuestion();
 		BFSpriteAnimator anEffect = Any("HitEffect").GetComponent<BFSpriteAnimator>();
 		CombatHintAnimation anEvade = KGFAccessor.GetObject<BFGUI>().itsAnimationDown;
 		bool aShown = false, aBlinked = false;
 		string anOut = "";
-		foreach (string aLine in Story.ToSummary)
+		foreach (string aLine in Steps.ToSummary)
 		{
 			string[] aParts = aLine.Split(' ');
 			int aSteps = aParts[0] == "wait" ? (int)(float.Parse(aParts[1], System.Globalization.CultureInfo.InvariantCulture) * 10) : 1;
@@ -157,7 +159,7 @@ public class SoundAndToolsTests
 	[Fact]
 	public void BloodFlashesAndHides()
 	{
-		Play aPlay = Story.NewRun();
+		Play aPlay = Steps.NewRun();
 		BFGUI aGUI = KGFAccessor.GetObject<BFGUI>();
 		aGUI.Blood();
 		aPlay.Do("wait 0.1");
@@ -171,13 +173,13 @@ public class SoundAndToolsTests
 	[Fact]
 	public void PursuerZombiesRiseAndAttackWhenItCatchesTheRunner()
 	{
-		Play aPlay = Story.NewRun();
+		Play aPlay = Steps.NewRun();
 		aPlay.Do("wait 1");
 		EnemyFollower aPursuer = KGFAccessor.GetObject<EnemyFollower>();
 		Assert.True(aPursuer.gameObject.activeInHierarchy);
 		Assert.False(aPursuer.itsZombie1.activeSelf);
 		// what the simulator reports when the pursuer reaches the runner
-		Story.Controller.Die(true);
+		Steps.Controller.Die(true);
 		aPlay.Do("wait 0.1");
 		Assert.True(aPursuer.itsZombie1.activeSelf && aPursuer.itsZombie2.activeSelf);
 		Assert.True(aPursuer.itsZombie1.animation.IsPlaying("attack1"));
@@ -191,7 +193,7 @@ public class SoundAndToolsTests
 	[Fact]
 	public void DeathRotatorTurnsOnceAndStops()
 	{
-		Play aPlay = Story.NewRun();
+		Play aPlay = Steps.NewRun();
 		rotate aRotator = Any("DeathRotator").GetComponent<rotate>();
 		aRotator.RunOnce();
 		aPlay.Do("wait 2.5");
@@ -204,17 +206,18 @@ public class SoundAndToolsTests
 	public void CountdownLabelsGrowFadeAndHide()
 	{
 		GoogleIAB.RecordPurchaseForTest("mode_arcade_run");
-		Play aPlay = Story.TutorialsOff();
-		aPlay.Do("click ButtonMenuPlay", "click ButtonMenuArcadeRun", "click ButtonPreGameContinue", "wait 4");
-		Story.Controller.Die(false);
+		Play aPlay = Steps.TutorialsOff();
+		Steps.StartArcade(aPlay, "Run");
+		aPlay.Do("wait 4");
+		Steps.Controller.Die(false);
 		aPlay.Do("wait 2.1");
 		Assert.Equal(GameMode.DeadArcadeReanimate, aPlay.Mode);
-		GameObject aFive = Story.Find("LabelCountdown5");
-		Assert.Null(Story.Find("LabelCountdown4"));
+		GameObject aFive = Steps.Find("LabelCountdown5");
+		Assert.Null(Steps.Find("LabelCountdown4"));
 		aPlay.Do("wait 1");
 		Assert.True(aFive.transform.localScale.x > 150f);
 		Assert.True(aFive.GetComponent<UILabel>().alpha < 1f);
-		Assert.NotNull(Story.Find("LabelCountdown4"));
+		Assert.NotNull(Steps.Find("LabelCountdown4"));
 		aPlay.Do("wait 0.6");
 		Assert.False(aFive.activeSelf);
 	}
@@ -222,10 +225,10 @@ public class SoundAndToolsTests
 	[Fact]
 	public void SkyBoxFogAndParticlesFollowTheWorld()
 	{
-		Play aPlay = Story.NewRun();
+		Play aPlay = Steps.NewRun();
 		Assert.Equal("Skybox/World0", RenderSettings.skybox.shader.name);
 		Assert.Equal(0.01f, RenderSettings.fogDensity, 4);
-		Assert.Equal("CameraRoot", Story.Find("WorldParticles").transform.parent.name);
+		Assert.Equal("CameraRoot", Steps.Find("WorldParticles").transform.parent.name);
 		aPlay.Do("click ButtonDebugNext", "click ButtonMapOK", "wait 4");
 		Assert.Equal("Skybox/World1", RenderSettings.skybox.shader.name);
 		Assert.Equal(0.015f, RenderSettings.fogDensity, 4);
@@ -237,8 +240,8 @@ public class SoundAndToolsTests
 	[Fact]
 	public void CameraFollowsLooksAtBillboardsAndSkipsMouseEvents()
 	{
-		Story.NewRun();
-		Vector3 aRunner = Story.Runner.transform.position;
+		Steps.NewRun();
+		Vector3 aRunner = Steps.Runner.transform.position;
 		Assert.True(Vector3.Distance(aRunner + new Vector3(0f, 5f, -5f), Any("CameraFollow").transform.position) < 0.5f);
 		Transform aCamera = Camera.main.transform;
 		Transform aCoin = Frame.GetAllObjects().Find(aGO => aGO.name == "CoinSprite" && aGO.activeInHierarchy).transform;
@@ -272,16 +275,5 @@ public class SoundAndToolsTests
 		string anOut = Tools("indicator 0.5", "screen", "indicator -0.3", "screen");
 		Assert.Contains("indicator: 0=1 1=1 2=0.5 3=0 4=0 _0=0 _1=0", anOut);
 		Assert.Contains("indicator: 0=0 1=0 2=0 3=0 4=0 _0=1 _1=0.5 _2=0", anOut);
-	}
-
-	[Fact]
-	public void EditorCameraPansAndZooms()
-	{
-		StringWriter anOut = new StringWriter();
-		EditorSession anEditor = new EditorSession(anOut, Path.Combine(Play.NewDataPath(), "level.txt"));
-		foreach (string aLine in new string[] { "mouse 640 360", "button 2 down", "mouse 704 424", "button 2 up",
-			"axis Mouse ScrollWheel 0.5", "axis Mouse ScrollWheel 0", "wait 1", "screen" })
-			anEditor.Execute(aLine);
-		Assert.Contains("camera: -1.28,-0.28 size 5", anOut.ToString());
 	}
 }

@@ -29,10 +29,9 @@ public class StartTests
 		Assert.Equal(GameMode.MenuMore, aPlay.Mode);
 		aPlay.Do("key Escape");
 
-		Steps.TutorialsOff(aPlay);
-		Steps.StartStory(aPlay, false);
+		Steps.NewRun(Steps.TutorialsOff(aPlay));
 		aPlay.Do("key Space");
-		Steps.WaitFor(aPlay, GameMode.SaveQuestion, 60);
+		Steps.Until(aPlay, GameMode.SaveQuestion, 60);
 		aPlay.Do("click ButtonSaveInventory", "key Escape");
 		Assert.Equal(GameMode.SaveQuestion, aPlay.Mode);
 		aPlay.Do("click ButtonSaveNo", "click ButtonIngameInventory", "click ButtonInventoryBuy_weapon_chopper");
@@ -42,7 +41,7 @@ public class StartTests
 		aPlay.Do("key Escape");
 		Assert.Equal(GameMode.Shop, aPlay.Mode);
 		aPlay.Do("click ButtonInventoryBack");
-		Steps.WaitFor(aPlay, GameMode.InGame, 3);
+		Steps.Until(aPlay, GameMode.InGame, 3);
 		aPlay.Do("key Escape");
 		Assert.Equal(GameMode.MenuPause, aPlay.Mode);
 		aPlay.Do("click ButtonMenuPauseExit");
