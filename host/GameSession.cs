@@ -2,7 +2,7 @@ using System;
 using System.IO;
 using UnityEngine;
 
-// Runs the main scene frame by frame on typed commands: key, click, swipe, wait, screen, quit.
+// Runs the main scene frame by frame on typed commands: key, click, slider, swipe, wait, screen, quit.
 public class GameSession
 {
 	private TextWriter itsOut;
@@ -38,6 +38,16 @@ public class GameSession
 					itsOut.WriteLine("no active object " + anArg);
 				else
 					aTarget.SendMessage("OnClick");
+				Frame.Step();
+				break;
+			case "slider":
+				string[] aSlider = anArg.Split(new char[] { ' ', '\t' }, StringSplitOptions.RemoveEmptyEntries);
+				float aValue = float.Parse(aSlider[1], System.Globalization.CultureInfo.InvariantCulture);
+				GameObject aSliderGO = Frame.GetAllObjects().Find(aGO => aGO.name == aSlider[0] && aGO.activeInHierarchy && aGO.GetComponent<UISlider>() != null);
+				if (aSliderGO == null)
+					itsOut.WriteLine("no active slider " + aSlider[0]);
+				else
+					aSliderGO.GetComponent<UISlider>().sliderValue = aValue;
 				Frame.Step();
 				break;
 			case "swipe":
@@ -82,6 +92,8 @@ public class GameSession
 			}
 			foreach (UICheckbox aCheckbox in aGO.GetComponents<UICheckbox>())
 				itsOut.WriteLine(aGO.name + ": " + (aCheckbox.isChecked ? "[x]" : "[ ]"));
+			foreach (UISlider aSlider in aGO.GetComponents<UISlider>())
+				itsOut.WriteLine(aGO.name + ": " + aSlider.sliderValue.ToString(System.Globalization.CultureInfo.InvariantCulture));
 		}
 	}
 }

@@ -151,12 +151,34 @@ public class GoogleIABManager : MonoBehaviour
 	}
 }
 
-// Signs in a local player; unlocks and scores are kept and appended to playgames.txt.
+// Signs in a local player; unlocks and scores are kept and appended to playgames.txt, read back on first use.
 public static class PlayGameServices
 {
-	public static List<string> unlockedAchievements = new List<string>();
-	public static List<string> submittedScores = new List<string>();
+	static List<string> itsAchievements;
+	static List<string> itsScores;
+	static string itsPath;
 	static bool itsSignedIn;
+
+	public static List<string> unlockedAchievements { get { Load(); return itsAchievements; } }
+	public static List<string> submittedScores { get { Load(); return itsScores; } }
+
+	// read on first use and again when the data folder changes
+	static void Load()
+	{
+		string aPath = MobilePluginCallbacks.GetFilePath("playgames.txt");
+		if (aPath == itsPath)
+		{
+			return;
+		}
+		itsPath = aPath;
+		itsAchievements = new List<string>();
+		itsScores = new List<string>();
+		foreach (string aLine in File.Exists(aPath) ? File.ReadAllLines(aPath) : new string[0])
+		{
+			string[] aParts = aLine.Split(new char[] { ' ' }, 2);
+			(aParts[0] == "achievement" ? itsAchievements : itsScores).Add(aParts[1]);
+		}
+	}
 
 	public static void authenticate()
 	{
@@ -263,22 +285,51 @@ public class TwitterManager : MonoBehaviour
 	}
 }
 
-// Notifications get increasing ids; the review prompt answers "remind me later".
+// Notifications are kept in notifications.txt, one a line: id, seconds and texts, tab-separated; a new id follows the
+// highest one seen in the file. The review prompt answers "remind me later".
 public static class EtceteraAndroid
 {
-	public static List<int> scheduledNotifications = new List<int>();
+	static List<int> itsScheduled;
+	static string itsPath;
 	static int itsLastNotificationId;
+
+	public static List<int> scheduledNotifications { get { Load(); return itsScheduled; } }
+
+	// read on first use and again when the data folder changes
+	static string Load()
+	{
+		string aPath = MobilePluginCallbacks.GetFilePath("notifications.txt");
+		if (aPath != itsPath)
+		{
+			itsPath = aPath;
+			itsScheduled = new List<int>();
+			itsLastNotificationId = 0;
+			foreach (string aLine in File.Exists(aPath) ? File.ReadAllLines(aPath) : new string[0])
+			{
+				itsScheduled.Add(int.Parse(aLine.Split('\t')[0]));
+				itsLastNotificationId = Math.Max(itsLastNotificationId, itsScheduled[itsScheduled.Count - 1]);
+			}
+		}
+		return aPath;
+	}
 
 	public static int scheduleNotification(long secondsFromNow, string title, string subtitle, string tickerText, string extraData)
 	{
+		string aPath = Load();
 		itsLastNotificationId++;
-		scheduledNotifications.Add(itsLastNotificationId);
+		itsScheduled.Add(itsLastNotificationId);
+		File.AppendAllText(aPath, string.Join("\t", itsLastNotificationId, secondsFromNow, title, subtitle, tickerText, extraData) + "\n");
 		return itsLastNotificationId;
 	}
 
 	public static void cancelNotification(int notificationId)
 	{
-		scheduledNotifications.Remove(notificationId);
+		string aPath = Load();
+		itsScheduled.Remove(notificationId);
+		if (File.Exists(aPath))
+		{
+			File.WriteAllLines(aPath, Array.FindAll(File.ReadAllLines(aPath), aLine => aLine.Split('\t')[0] != notificationId.ToString()));
+		}
 	}
 
 	public static void askForReviewNow(string title, string message, bool isAmazonAppStore)

@@ -1,4 +1,4 @@
-// Stand-in for UnityEngine.Application and Screen (the engine cannot be had here): data folder from BF_DATA_PATH, Quit ends the loop, fixed screen size.
+// Stand-in for UnityEngine.Application and Screen (the engine cannot be had here): data folder from BF_DATA_PATH, no internet when BF_OFFLINE is 1, Quit ends the loop, fixed screen size.
 using System;
 using System.IO;
 
@@ -17,7 +17,13 @@ namespace UnityEngine
 			}
 		}
 
-		public static NetworkReachability internetReachability { get; set; } = NetworkReachability.ReachableViaLocalAreaNetwork;
+		public static NetworkReachability internetReachability { get; set; } = startReachability;
+
+		// what a scene starts with (Frame.Clear sets it again)
+		internal static NetworkReachability startReachability
+		{
+			get { return Environment.GetEnvironmentVariable("BF_OFFLINE") == "1" ? NetworkReachability.NotReachable : NetworkReachability.ReachableViaLocalAreaNetwork; }
+		}
 
 		public static void Quit()
 		{

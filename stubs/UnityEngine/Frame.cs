@@ -96,7 +96,7 @@ namespace UnityEngine
 			Time.Reset();
 			Input.Reset();
 			QuitRequested = false;
-			Application.internetReachability = NetworkReachability.ReachableViaLocalAreaNetwork;
+			Application.internetReachability = Application.startReachability;
 			PlayerPrefs.Reload();
 			KGFAccessor.Clear();
 		}
