@@ -21,9 +21,7 @@ public class EditorSession
 		List<GameObject> aTop = new List<GameObject>();
 
 		BFWorld aWorld = WorldScene.BuildWorld(0);
-		BFTile aTileUnknown = Array.Find(aWorld.itsTiles, aTile => aTile.itsType == BFLevel.TileType.Unknown);
-		if (aTileUnknown == null)
-			aTileUnknown = BuildTileUnknown(aWorld.transform.parent.gameObject);
+		BFTile aTileUnknown = BuildTileUnknown(aWorld.transform.parent.gameObject);
 
 		GameObject aCameraGO = MainScene.Top(aTop, "EditorCamera");
 		aCameraGO.transform.position = new Vector3(0.5f, 20f, 1.5f);

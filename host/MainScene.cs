@@ -184,7 +184,6 @@ public static class MainScene
 
 		GameObject aTutorial = aMenus[(int)GameMode.Tutorial] = Screen(theRoot, "MenuTutorial");
 		BFGUITutorial aGUITutorial = aGUI.itsTutorial = aTutorial.AddComponent<BFGUITutorial>();
-		aGUITutorial.itsLabelID = Label(aTutorial, "LabelTutorialID", "0");
 		aGUITutorial.itsLabelTitle = Label(aTutorial, "LabelTutorialTitle", "TUTORIAL");
 		aGUITutorial.itsLabelText = Label(aTutorial, "LabelTutorialText", "");
 		aGUITutorial.itsSprites = new UISprite[] { Sprite(aTutorial, "TutorialSprite0", ""), Sprite(aTutorial, "TutorialSprite1", "") };

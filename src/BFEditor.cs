@@ -35,7 +35,6 @@ public class BFEditor : MonoBehaviour
         
         itsDisplayKnobs.EventKnobClick += OnKnobClick;
         itsDisplayMouse.EventMouseClick += OnMouseClick;
-        itsDisplayStartIndicator.EventStartPositionChange += OnStartPositionChange;
     }
     
     public BFLevel GetLevel()
@@ -88,11 +87,5 @@ public class BFEditor : MonoBehaviour
         {
             itsDisplayEnemies.ClickOnTileAdd(aPos);
         }
-    }
-    
-    void OnStartPositionChange(object theSender, EventArgs theArgs)
-    {
-        BFLevel.LevelCoords aStart = itsDisplayStartIndicator.GetStartPoint();
-        Debug.Log(string.Format("start point: {0},{1}", aStart.x, aStart.y));
     }
 }

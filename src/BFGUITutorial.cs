@@ -22,7 +22,6 @@ public class BFGUITutorial : MonoBehaviour
 	/// </summary>
 	public const int itsIDEndOfTutorials = 100;
 
-	public UILabel itsLabelID;
 	public UILabel itsLabelTitle;
 	public UILabel itsLabelText;
 	public UISprite[] itsSprites = new UISprite[0];
@@ -80,7 +79,6 @@ public class BFGUITutorial : MonoBehaviour
 		}
 		itsDisplayCounts[theID] = aCount + 1;
 
-		itsLabelID.text = "" + theID;
 		itsLabelTitle.text = theTitle;
 		itsLabelText.text = theText;
 		for (int i = 0; i < itsSprites.Length; i++)

@@ -7,10 +7,8 @@ public class ArcadeTests
 	[Fact]
 	public void ArcadeButtonsShowTheModeInfoUnlessItsPurchaseIsRecorded()
 	{
-		Steps.ClearPurchases();
-		GoogleIAB.RecordPurchaseForTest("mode_arcade_run");
-		Play aPlay = new Play();
-		aPlay.Do("wait 1", "click ButtonMenuPlay");
+		Play aPlay = Steps.Arcade("mode_arcade_run");
+		aPlay.Do("click ButtonMenuPlay");
 		foreach (string aType in new[] { "Mix", "Fight" })
 		{
 			aPlay.Do("click ButtonMenuArcade" + aType);
@@ -41,9 +39,7 @@ public class ArcadeTests
 	[Fact]
 	public void MixRunsWithThePursuerAndFightWithEnemiesButNoPursuer()
 	{
-		Steps.ClearPurchases();
-		GoogleIAB.RecordPurchaseForTest("mode_arcade");
-		Play aPlay = Steps.TutorialsOff();
+		Play aPlay = Steps.Arcade("mode_arcade");
 		foreach (string aType in new[] { "Mix", "Fight" })
 		{
 			Steps.StartArcade(aPlay, aType);
@@ -57,12 +53,7 @@ public class ArcadeTests
 	[Fact]
 	public void ArcadeRunHasNoEnemiesSpeedsUpEvery4LevelsSavesEachTileAndReports()
 	{
-		Steps.ClearPurchases();
-		GoogleIAB.RecordPurchaseForTest("mode_arcade");
-		PlayGameServices.unlockedAchievements.Clear();
-		PlayGameServices.submittedScores.Clear();
-		Play aPlay = Steps.TutorialsOff();
-		Steps.StartArcade(aPlay, "Run");
+		Play aPlay = Steps.Arcade("mode_arcade", "Run");
 		aPlay.Do("key Space");
 		float aSpeed = Steps.Simulator.itsSpeedRun;
 		string aOut = "";
@@ -84,10 +75,7 @@ public class ArcadeTests
 	[Fact]
 	public void ArcadeDeathOffersThePaidReviveThenTheDeathScreenAndTheSaveReloads()
 	{
-		Steps.ClearPurchases();
-		GoogleIAB.RecordPurchaseForTest("mode_arcade");
-		Play aPlay = Steps.TutorialsOff();
-		Steps.StartArcade(aPlay, "Mix");
+		Play aPlay = Steps.Arcade("mode_arcade", "Mix");
 		Steps.Until(aPlay, GameMode.DeadArcadeReanimate, 60);
 		Assert.True(Steps.Active("ButtonReanimateOK") && Steps.Active("ButtonReanimateBuy") && !Steps.Active("ButtonReanimateYes"));
 		Assert.Equal("YOU NEED 5000 COINS TO CONTINUE.", Steps.Get<UILabel>("LabelInfo").text);

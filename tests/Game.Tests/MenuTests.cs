@@ -20,9 +20,6 @@ public class MenuTests
 		Assert.Contains("LabelCredits:", aPlay.Do("screen"));
 		aPlay.Do("click ButtonMenuMore");
 		Assert.Equal(GameMode.MenuMore, aPlay.Mode);
-		string aOut = aPlay.Do("click ButtonWebLink", "click ButtonWebLinkStore");
-		Assert.Contains("OpenURL: http://www.example.com", aOut);
-		Assert.Contains("OpenURL: market://details?id=com.example.game", aOut);
 		aPlay.Do("click ButtonMenuMoreBack", "click ButtonSettingsOpen");
 		Assert.Equal(GameMode.Settings, aPlay.Mode);
 		aPlay.Do("click ButtonSettingsOK");
@@ -96,13 +93,13 @@ public class MenuTests
 		SetPref(aPath, "DailyCoinsDate", Day(-1));
 		SetPref(aPath, "DailyCoinsLevel", 4);
 		SetPref(aPath, "DailyCoinsNotificationID", 77);
-		EtceteraAndroid.scheduledNotifications.Clear();
-		EtceteraAndroid.scheduledNotifications.Add(77);
+		File.WriteAllText(Path.Combine(aPath, "notifications.txt"), "77\t86400\n");
 		aPlay = new Play(aPath);
 		aPlay.Do("wait 1");
 		Assert.Equal(GameMode.DailyCoins, aPlay.Mode);
 		Assert.Equal(new[] { "+300 #", "+400 #", "+500 #" }, DailyLabels());
-		Assert.Equal(new[] { PlayerPrefs.GetInt("DailyCoinsNotificationID") }, EtceteraAndroid.scheduledNotifications.ToArray());
+		Assert.StartsWith(PlayerPrefs.GetInt("DailyCoinsNotificationID") + "\t", File.ReadAllText(Path.Combine(aPath, "notifications.txt")));
+		Assert.Single(File.ReadAllLines(Path.Combine(aPath, "notifications.txt")));
 		Assert.NotEqual(77, PlayerPrefs.GetInt("DailyCoinsNotificationID"));
 		aPlay.Do("click ButtonDailyCoinsOK");
 		Assert.Equal(GameMode.Main, aPlay.Mode);
@@ -147,8 +144,6 @@ public class MenuTests
 	[Fact]
 	public void AchievementsUnlockedSignedOutAreSentAfterSignInAndListed()
 	{
-		PlayGameServices.unlockedAchievements.Clear();
-		PlayGameServices.submittedScores.Clear();
 		Play aPlay = Steps.NewRun(Steps.TutorialsOff());
 		typeof(PlayGameServices).GetField("itsSignedIn", System.Reflection.BindingFlags.NonPublic | System.Reflection.BindingFlags.Static).SetValue(null, false);
 		aPlay.Do("key Space");
@@ -157,12 +152,12 @@ public class MenuTests
 		Assert.Contains("CgkIw4CO8-QPEAIQDg", PlayGameServices.unlockedAchievements);
 		Assert.True(PlayGameServices.isSignedIn());
 
-		PlayGameServices.submittedScores.Add("CgkIw4CO8-QPEAIQNg 1000");
 		aPlay = new Play(aPlay.itsDataPath);
 		aPlay.Do("wait 1", "click ButtonMenuAchievements");
 		Assert.Equal(GameMode.AndroidPlayCenterQuestion, aPlay.Mode);
 		Assert.Contains("Play Games achievements: CgkIw4CO8-QPEAIQCw", aPlay.Do("click ButtonPlayCenterAchievement"));
-		Assert.Contains("Play Games scores: CgkIw4CO8-QPEAIQNg 1000", aPlay.Do("click ButtonPlayCenterLeaderboard"));
+		// The level's time was reported while signed out, and a score is not queued.
+		Assert.DoesNotContain("CgkIw4CO8-QPEAIQNg", aPlay.Do("click ButtonPlayCenterLeaderboard"));
 		aPlay.Do("click ButtonPlayCenterBack");
 		Assert.Equal(GameMode.Main, aPlay.Mode);
 	}

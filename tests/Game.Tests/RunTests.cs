@@ -5,7 +5,7 @@ using GameMode = BFGameController.GameMode;
 // The run: track, lanes, turns, pursuer, traps, death, items and the HUD, played through the main scene.
 public class RunTests
 {
-	const string LaneSound = "PLAY NEW:sfx_johnhunt_roll_leftright";
+	static string LaneSound { get { return "PLAY NEW:" + Steps.Simulator.itsSoundLeftRight; } }
 
 	static int CountActive(string thePrefix)
 	{
@@ -233,12 +233,8 @@ public class RunTests
 	[Fact]
 	public void RunArcadePlacesABestItemEveryTenthTileAndHidesFightItems()
 	{
-		Steps.ClearPurchases();
-		GoogleIAB.RecordPurchaseForTest("mode_arcade_run");
-		Play aPlay = Steps.TutorialsOff();
-		Steps.StartArcade(aPlay, "Run");
+		Play aPlay = Steps.Arcade("mode_arcade_run", "Run");
 		aPlay.Do("key Space");
-		Steps.ClearPurchases();
 		Assert.False(Steps.Inventory.GetIsItemDisplayed("weapon_mace"));
 		Assert.True(Steps.Inventory.GetIsItemDisplayed("potion_health"));
 		string aOut = Steps.UntilTile(aPlay, 9);

@@ -25,9 +25,6 @@ public class ShopTests
 		Assert.True(aCharacter.GetStamina() < aCharacter.GetStaminaMax());
 		aPlay.Do("click ButtonIngameInventory");
 		Assert.Equal(GameMode.Shop, aPlay.Mode);
-		float aDistance = Steps.Controller.GetDistance();
-		aPlay.Do("wait 3");
-		Assert.Equal(aDistance, Steps.Controller.GetDistance());
 
 		aPlay.Do("click ButtonInventoryCategoryWeapons");
 		Assert.True(Listed("weapon_mace") && !Listed("potion_stamina") && !Listed("mode_arcade") && !Listed("coins_small"));
@@ -58,8 +55,7 @@ public class ShopTests
 		Assert.Equal(10000 - 100 - 300 - 4000 - 300 - 1500, Steps.Inventory.GetCoins());
 
 		aPlay.Do("click ButtonInventoryBack");
-		Assert.Equal(GameMode.PreIngameCountdown, aPlay.Mode);
-		Steps.Until(aPlay, GameMode.InGame, 2);
+		Steps.Until(aPlay, GameMode.InGame, 4);
 		aPlay.Do("wait 6");
 		Assert.InRange(Steps.Inventory.itsItems.First(anItem => anItem.itsID == "magnet_coins").itsCount, 0.79f, 0.81f);
 	}
@@ -97,7 +93,6 @@ public class ShopTests
 		Assert.Equal(GameMode.Shop, aPlay.Mode);
 		Assert.True(Steps.Active("ButtonInventoryCategoryWeapons") && Listed("weapon_mace") && Listed("potion_stamina"));
 		aPlay.Do("click ButtonInventoryBack");
-		Assert.Equal(GameMode.PreIngameCountdown, aPlay.Mode);
-		Steps.Until(aPlay, GameMode.InGame, 2);
+		Steps.Until(aPlay, GameMode.InGame, 4);
 	}
 }

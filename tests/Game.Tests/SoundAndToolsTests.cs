@@ -130,33 +130,6 @@ public class SoundAndToolsTests
 	}
 
 	[Fact]
-	public void ALandedHitPlaysTheWeaponEffectAndHintsBlink()
-	{
-		Play aPlay = Steps.ToSaveQuestion();
-		BFSpriteAnimator anEffect = Any("HitEffect").GetComponent<BFSpriteAnimator>();
-		CombatHintAnimation anEvade = KGFAccessor.GetObject<BFGUI>().itsAnimationDown;
-		bool aShown = false, aBlinked = false;
-		string anOut = "";
-		foreach (string aLine in Steps.ToSummary)
-		{
-			string[] aParts = aLine.Split(' ');
-			int aSteps = aParts[0] == "wait" ? (int)(float.Parse(aParts[1], System.Globalization.CultureInfo.InvariantCulture) * 10) : 1;
-			for (int i = 0; i < aSteps; i++)
-			{
-				anOut += aPlay.Do(aParts[0] == "wait" ? "wait 0.1" : aLine);
-				aShown |= anEffect.itsPlane.GetComponent<MeshRenderer>().enabled;
-				aBlinked |= anEvade.itsSprite.enabled && anEvade.itsSprite.alpha < 0.9f && anEvade.itsSprite.alpha > 0.1f;
-			}
-		}
-		Assert.True(aShown);
-		Assert.True(aBlinked);
-		Assert.False(anEffect.itsPlane.GetComponent<MeshRenderer>().enabled);
-		Assert.Contains("PLAY NEW:music_combat", anOut);
-		Assert.Contains("RESUMED:music_world0", anOut);
-		Assert.Contains("PLAY NEW:music_victory", anOut);
-	}
-
-	[Fact]
 	public void BloodFlashesAndHides()
 	{
 		Play aPlay = Steps.NewRun();
@@ -205,9 +178,7 @@ public class SoundAndToolsTests
 	[Fact]
 	public void CountdownLabelsGrowFadeAndHide()
 	{
-		GoogleIAB.RecordPurchaseForTest("mode_arcade_run");
-		Play aPlay = Steps.TutorialsOff();
-		Steps.StartArcade(aPlay, "Run");
+		Play aPlay = Steps.Arcade("mode_arcade_run", "Run");
 		aPlay.Do("wait 4");
 		Steps.Controller.Die(false);
 		aPlay.Do("wait 2.1");

@@ -43,6 +43,17 @@ public static class Steps
 		return aPlay;
 	}
 
+	// With only theProduct's purchase recorded and the tutorials off; into theType's arcade run (Mix, Run, Fight) if given.
+	public static Play Arcade(string theProduct, string theType = null)
+	{
+		ClearPurchases();
+		GoogleIAB.RecordPurchaseForTest(theProduct);
+		Play aPlay = TutorialsOff();
+		if (theType != null)
+			StartArcade(aPlay, theType);
+		return aPlay;
+	}
+
 	// From the play menu's arcade button of theType (Mix, Run, Fight) into its run; the mode must be unlocked.
 	public static void StartArcade(Play thePlay, string theType)
 	{

@@ -1,4 +1,5 @@
 using System.IO;
+using UnityEngine;
 using Xunit;
 using GameMode = BFGameController.GameMode;
 
@@ -118,7 +119,27 @@ public class StoryTests
 	public void LevelEndShowsTheSummaryReportsTheLevelAndTheMapAnimatesToTheNextWorld()
 	{
 		Play aPlay = Steps.ToSaveQuestion();
-		string aOut = aPlay.Do(Steps.ToSummary);
+		BFSpriteAnimator anEffect = Frame.GetAllObjects().Find(aGO => aGO.name == "HitEffect").GetComponent<BFSpriteAnimator>();
+		CombatHintAnimation anEvade = KGFAccessor.GetObject<BFGUI>().itsAnimationDown;
+		bool aShown = false, aBlinked = false;
+		string aOut = "";
+		foreach (string aLine in Steps.ToSummary)
+		{
+			string[] aParts = aLine.Split(' ');
+			int aSteps = aParts[0] == "wait" ? (int)(float.Parse(aParts[1], System.Globalization.CultureInfo.InvariantCulture) * 10) : 1;
+			for (int i = 0; i < aSteps; i++)
+			{
+				aOut += aPlay.Do(aParts[0] == "wait" ? "wait 0.1" : aLine);
+				aShown |= anEffect.itsPlane.GetComponent<MeshRenderer>().enabled;
+				aBlinked |= anEvade.itsSprite.enabled && anEvade.itsSprite.alpha < 0.9f && anEvade.itsSprite.alpha > 0.1f;
+			}
+		}
+		// A landed hit showed the weapon's effect, the evade hint blinked, and the music followed the fights.
+		Assert.True(aShown && aBlinked);
+		Assert.False(anEffect.itsPlane.GetComponent<MeshRenderer>().enabled);
+		Assert.Contains("PLAY NEW:music_combat", aOut);
+		Assert.Contains("RESUMED:music_world0", aOut);
+		Assert.Contains("PLAY NEW:music_victory", aOut);
 		// The end of tutorials showed at tile 10 (its continue button was there to click).
 		Assert.DoesNotContain("no active object", aOut);
 		Assert.True(KGFAccessor.GetObject<BFGUI>().itsTutorial.GetIsEndOfTutorialsReached());
