@@ -63,8 +63,9 @@ public class BFGUI : KGFObject
 
     /// <summary>
     /// Starts true so the first ToggleSpeed outside combat switches the character to walking.
+    /// The simulator keeps the runner walking while it is false.
     /// </summary>
-    private bool itsModeFast = true;
+    public bool itsModeFast = true;
     private bool itsUpdateMenu = false;
 
     public BFInventoryItemDisplay itsOriginalInventoryItem;
@@ -172,6 +173,8 @@ public class BFGUI : KGFObject
                     Application.Quit();
                     break;
                 case BFGameController.GameMode.Settings:
+                    BFGameController.SetGameMode(ButtonSettingsOK.itsGameModePrevious);
+                    break;
                 case BFGameController.GameMode.MenuPlay:
                 case BFGameController.GameMode.MenuMore:
                     BFGameController.SetGameMode(BFGameController.GameMode.Main);

@@ -42,9 +42,10 @@ public class BFGameController : KGFObject
     public KGFOrbitCamSettings itsOrbitCamSettingsCombatFar;
     public float itsDyingTime = 2f;
     /// <summary>
-    /// Even, as the random level needs it; long enough to count as endless.
+    /// Even, as the random level needs it; long enough to count as endless and for the arcade
+    /// distance achievements (over 50,000 m at 60 m a tile).
     /// </summary>
-    public int itsArcadeModeTileCount = 200;
+    public int itsArcadeModeTileCount = 1000;
     public int itsArcadeModeTilesPerLevel = 10;
 
     private BFWorld itsWorld;
@@ -144,7 +145,13 @@ public class BFGameController : KGFObject
 
     public static void SetCombatMode(bool theCombat)
     {
+        bool aChanged = itsCombatMode != theCombat;
         itsCombatMode = theCombat;
+        // Entering and leaving a fight chooses the music again.
+        if (aChanged && KGFAccessor.GetObject<BFGUI>() != null)
+        {
+            KGFAccessor.GetObject<BFGUI>().UpdateMusic();
+        }
     }
 
     public static float GetGameTime()

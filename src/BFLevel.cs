@@ -139,7 +139,7 @@ public class BFLevel
     const string itsSeparatorEnemies = "[ENEMIES]";
     private int itsMaxLevel = 0;
     private Dictionary<LevelCoords, Tile> itsTiles = new Dictionary<LevelCoords, Tile>();
-    private List<LevelCoords> itsListAlreadyDone = new List<LevelCoords>();
+    private HashSet<LevelCoords> itsListAlreadyDone = new HashSet<LevelCoords>();
     public KGFDelegate EventLoaded = new KGFDelegate();
     public KGFDelegate EventManualLinkAdded = new KGFDelegate();
     public KGFDelegate EventManualLinkCleared = new KGFDelegate();

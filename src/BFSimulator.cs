@@ -417,9 +417,9 @@ public class BFSimulator : KGFObject
         }
       }
     }
-    // Zero stamina or forced walk switches Run to Walk. Otherwise any stamina left switches Walk
-    // back to Run. Combat is left alone in both cases.
-    if ((this.itsCharacter.GetStamina() == 0f) || (this.itsMaxModeWalk))
+    // Zero stamina, forced walk or walking chosen with the speed button switches Run to Walk.
+    // Otherwise any stamina left switches Walk back to Run. Combat is left alone in both cases.
+    if ((this.itsCharacter.GetStamina() == 0f) || (this.itsMaxModeWalk) || (this.itsGUI && !this.itsGUI.itsModeFast))
     {
       if (this.itsMovementType == MovementType.Run)
       {

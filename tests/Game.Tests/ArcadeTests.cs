@@ -66,6 +66,9 @@ public class ArcadeTests
 		Assert.Equal(aSpeed + 5, Steps.Simulator.itsSpeedRun);
 		Assert.DoesNotContain("Start combat mode with :", aOut);
 		Assert.Equal(GameMode.InGame, aPlay.Mode);
+		// The strip is long enough for the 50,000 m achievements.
+		float aLength = Steps.Controller.GetDistance() / Steps.Simulator.GetCurrentWorldPercent();
+		Assert.True(aLength > 50000, "length " + aLength);
 		int aTile = Steps.Simulator.GetCurrentTileIndex();
 		Assert.InRange(Regex.Matches(aOut, "save_arcade.txt / ").Count, aTile - 1, aTile);
 		Assert.Contains("CgkIw4CO8-QPEAIQMA", PlayGameServices.unlockedAchievements);

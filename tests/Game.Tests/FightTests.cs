@@ -126,6 +126,22 @@ public class FightTests
 		Assert.Equal(aHealth, Steps.Runner.GetHealth());
 	}
 
+	// With the tutorials off no hint changes the mode, and entering and leaving the fight still switch the music.
+	[Fact]
+	public void AFightWithoutItsHintSwitchesTheMusic()
+	{
+		Play aPlay = Steps.NewRun(Steps.TutorialsOff());
+		aPlay.Do("key Space");
+		Steps.Until(aPlay, GameMode.SaveQuestion, 60);
+		aPlay.Do("click ButtonSaveNo", "key Space");
+		Steps.Until(aPlay, () => BFGameController.GetCombatMode());
+		KGFSoundManager aSound = KGFAccessor.GetObject<KGFSoundManager>();
+		aPlay.Do("wait 1");
+		Assert.True(aSound.IsPlaying("music_combat") && !aSound.IsPlaying("music_world0"));
+		aPlay.Do("click ButtonSpeed", "wait 1");
+		Assert.True(aSound.IsPlaying(Steps.Runner.GetStamina() == 0 ? "music_exhausted" : "music_world0") && !aSound.IsPlaying("music_combat"));
+	}
+
 	[Fact]
 	public void SpeedButtonAbortsAFightWithTheEnemysPenalty()
 	{

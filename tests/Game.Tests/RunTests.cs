@@ -181,10 +181,14 @@ public class RunTests
 		Assert.Equal(GameMode.InGame, aPlay.Mode);
 		Assert.Equal(BFSimulator.MovementType.Run, GetMovement());
 
+		// Walking chosen with the speed button holds when the slow area ends; running again dies in the zone.
 		aPlay = Steps.ToWorld(2);
 		Steps.UntilTile(aPlay, 1, 0.45f);
+		aPlay.Do("click ButtonSpeed");
 		Steps.Simulator.SetMaxWalkMode(false);
 		aPlay.Do("wait 0.5");
+		Assert.Equal(BFSimulator.MovementType.Walk, GetMovement());
+		aPlay.Do("click ButtonSpeed", "wait 0.5");
 		Assert.Equal(GameMode.Dying, aPlay.Mode);
 
 		aPlay = Steps.ToWorld(1);

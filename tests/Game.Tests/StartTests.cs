@@ -44,6 +44,8 @@ public class StartTests
 		Steps.Until(aPlay, GameMode.InGame, 3);
 		aPlay.Do("key Escape");
 		Assert.Equal(GameMode.MenuPause, aPlay.Mode);
+		aPlay.Do("click ButtonMenuPauseSettings", "key Escape");
+		Assert.Equal(GameMode.MenuPause, aPlay.Mode);
 		aPlay.Do("click ButtonMenuPauseExit");
 		Assert.Equal(GameMode.Main, aPlay.Mode);
 		Assert.False(aPlay.itsSession.Execute("key Escape"));
