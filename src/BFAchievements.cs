@@ -83,8 +83,11 @@ public static class BFAchievements
 			// out.
 			itsQueueAchievementsAndroid.Add( theNameAndroid );
 			
-			itsGoogleAuthenticateStarted = true;
-            PlayGameServices.authenticate();
+			if (!itsGoogleAuthenticateStarted)
+			{
+				itsGoogleAuthenticateStarted = true;
+				PlayGameServices.authenticate();
+			}
 		}
 	}
 

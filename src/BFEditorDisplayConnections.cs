@@ -59,6 +59,11 @@ public class BFEditorDisplayConnections : MonoBehaviour
             itsLevel.EventTileRemove -= OnTileRemove;
             itsLevel.EventManualLinkAdded -= OnManualLinkAdded;
             itsLevel.EventManualLinkCleared -= OnManualLinkCleared;
+            // The old level's lines go with it.
+            foreach (BFLevel.LevelCoords aPos in itsLevel.GetAllTiles())
+            {
+                RemoveConnections(aPos);
+            }
         }
         
         itsLevel = theLevel;

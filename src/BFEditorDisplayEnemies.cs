@@ -37,6 +37,11 @@ public class BFEditorDisplayEnemies : MonoBehaviour
             itsLevel.EventEnemyAdded -= OnEnemyAdded;
             itsLevel.EventEnemyChanged -= OnEnemyChanged;
             itsLevel.EventEnemyRemove -= OnEnemyRemove;
+            // The old level's enemy icons go with it.
+            foreach (BFLevel.LevelCoords aPos in itsLevel.GetAllTiles())
+            {
+                RemoveEnemy(aPos);
+            }
         }
         
         itsLevel = theLevel;

@@ -70,6 +70,10 @@ public class BFEditorDisplayKnobs : MonoBehaviour
 		if (itsLevel != null){
 			itsLevel.EventTileAdded -= OnTileAdded;
 			itsLevel.EventTileRemove -= OnTileRemove;
+			// The old level's knobs go with it.
+			foreach (BFLevel.LevelCoords aPos in itsLevel.GetAllTiles()){
+				OnTileRemove(itsLevel, new BFLevel.TileChangeEventArgs(aPos));
+			}
 		}
 
 		itsLevel = theLevel;
@@ -95,6 +99,7 @@ public class BFEditorDisplayKnobs : MonoBehaviour
 		BFLevel.TileChangeEventArgs Args = (BFLevel.TileChangeEventArgs)theArgs;
 		if (itsTiles.ContainsKey(Args.itsPosition)){
 			foreach(GameObject Knob in itsTiles[Args.itsPosition].itsKnobs){
+				Destroy(Knob.renderer.material);
 				Destroy(Knob);
 			}
 			// Removal must happen before the neighbour update, or the neighbours would still see

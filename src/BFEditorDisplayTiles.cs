@@ -65,6 +65,11 @@ public class BFEditorDisplayTiles : KGFObject
 			itsLevel.EventTileAdded -= OnTileAddedAndChanged;
 			itsLevel.EventTileRemove -= OnTileRemove;
 			itsLevel.EventTileChanged -= OnTileAddedAndChanged;
+			// The old level's tiles and paths go with it.
+			foreach (BFLevel.LevelCoords aPos in itsLevel.GetAllTiles())
+			{
+				OnTileRemove(itsLevel, new BFLevel.TileChangeEventArgs(aPos));
+			}
 		}
 
 		itsLevel = theLevel;

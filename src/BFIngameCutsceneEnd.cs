@@ -13,8 +13,11 @@ public class BFIngameCutsceneEnd : MonoBehaviour
 	
 	void OnTriggerEnter(Collider theColliderOther) 
 	{	
-		// Each trigger entry starts its own coroutine, so repeated entries run the sequence again.
-		StartCoroutine(WaitForCutsceneEnd());
+		// Entries while the end sequence already runs start no second one.
+		if (BFGameController.GetGameMode() != BFGameController.GameMode.CutsceneLevelEnd)
+		{
+			StartCoroutine(WaitForCutsceneEnd());
+		}
 	}
 	
 	IEnumerator WaitForCutsceneEnd() 

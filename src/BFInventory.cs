@@ -1,6 +1,7 @@
 using UnityEngine;
 using System;
 using System.Collections.Generic;
+using System.Globalization;
 
 public class BFInventory : KGFObject
 {
@@ -714,7 +715,7 @@ public class BFInventory : KGFObject
 		{
 			if ( !itsItems[ii].itsCheckIfBought )
 			{
-				output += string.Format(",{0}={1}={2}", itsItems[ii].itsID, itsItems[ii].itsCount, itsItems[ii].itsCollected);
+				output += string.Format(CultureInfo.InvariantCulture, ",{0}={1}={2}", itsItems[ii].itsID, itsItems[ii].itsCount, itsItems[ii].itsCollected);
 			}
 		}
 		return output;
@@ -737,7 +738,7 @@ public class BFInventory : KGFObject
 				InventoryItem item = GetItem(bits1[0]);
 				if (item != null && !item.itsCheckIfBought)
 				{
-					item.itsCount = float.Parse(bits1[1]);
+					item.itsCount = float.Parse(bits1[1], CultureInfo.InvariantCulture);
 					item.itsCollected = int.Parse(bits1[2]);
 				}
 			}

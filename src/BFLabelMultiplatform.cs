@@ -31,6 +31,14 @@ public class BFLabelMultiplatform : MonoBehaviour
 	
 	void OnEnable()
 	{
+#if UNITY_ANDROID
 		SetString (itsLabelAndroid);
+#elif UNITY_IPHONE
+		SetString (itsLabelIOS);
+#elif UNITY_WEBPLAYER
+		SetString (itsLabelWeb);
+#else
+		SetString (itsLabelDefault);
+#endif
 	}
 }

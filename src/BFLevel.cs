@@ -534,7 +534,7 @@ public class BFLevel
     public int GetTileVariation(LevelCoords thePosition)
     {
         // Returns -1 for a random tile and 0 for an Unknown or missing one.
-        if (GetTileType(thePosition) == TileType.Unknown)
+        if (!itsTiles.ContainsKey(thePosition) || GetTileType(thePosition) == TileType.Unknown)
         {
             return 0;
         }
@@ -570,9 +570,10 @@ public class BFLevel
     }
 
     /// <summary>
-    /// Expects one tile per line as x,y,variation, then three link x,y pairs, then rotation and
-    /// mirrored. Then comes the separator, then lines of x,y,enemy, where lines starting with # are
-    /// skipped. The parse uses the current culture, as Serialize does. Malformed lines throw.
+    /// Expects one tile per line as x,y,variation, then three link x,y pairs, then rotation,
+    /// mirrored and, in later saves, random and random tiles before. Then comes the separator,
+    /// then lines of x,y,enemy, where lines starting with # are skipped. The parse uses the
+    /// current culture, as Serialize does. Malformed lines throw.
     /// </summary>
     public void Deserialize(string theSave)
     {
@@ -595,6 +596,11 @@ public class BFLevel
                 t.itsLinkManual[2] = new LevelCoords(float.Parse(split[7]), float.Parse(split[8]));
                 t.itsRotation = float.Parse(split[9]);
                 t.itsMirrored = bool.Parse(split[10]);
+                if (split.Length > 12)
+                {
+                    t.itsRandom = bool.Parse(split[11]);
+                    t.itsRandomTilesBefore = int.Parse(split[12]);
+                }
 
                 // Tiles are inserted directly, without events, so listeners receive the adds only
                 // after the links have been resolved.
@@ -675,6 +681,8 @@ public class BFLevel
                 }
                 writer.Write("," + lTile.itsRotation);
                 writer.Write("," + lTile.itsMirrored);
+                writer.Write("," + lTile.itsRandom);
+                writer.Write("," + lTile.itsRandomTilesBefore);
                 writer.WriteLine();
             }
 

@@ -204,15 +204,14 @@ public class BFMapSystem : MonoBehaviour
                 }
             }
             
-            // EndsWith matching: "1_0_0" would also match "11_0_0", and the last match in sort
-            // order wins.
-            if(itsTransforms[i].name.EndsWith(aStringLast))
+            // Whole names are matched, so "1_0_0" does not also match "11_0_0".
+            if(itsTransforms[i].name == aStringLast)
             {
                 // Same formula as the red line's Z in SetSpline, so the value lands on this
                 // marker's smoothed vertex, for example index 2 with 0.0001 and 25 gives 0.105.
                 itsAnimationFrom = i * itsStepZ * itsLineHelpers + itsStartZ;
             }
-            if(itsTransforms[i].name.EndsWith(aString))
+            if(itsTransforms[i].name == aString)
             {
                 KGFDebug.Log("Found:" + itsTransforms[i].gameObject.name);
                 itsAnimatedGO = itsTransforms[i].gameObject;

@@ -7,8 +7,13 @@ public class BFShowOnIOS : MonoBehaviour {
 	
 	void Awake()
 	{
-		// Always hides itsGOShow and shows itsGOHide on Awake, on every platform.
+		// On iOS itsGOShow is shown and itsGOHide hidden; elsewhere the other way round.
+#if UNITY_IPHONE
+		itsGOShow.SetActive(true);
+		itsGOHide.SetActive(false);
+#else
 		itsGOShow.SetActive(false);
 		itsGOHide.SetActive(true);
+#endif
 	}
 }

@@ -1675,6 +1675,7 @@ public class BFSimulator : KGFObject
         }
         this.itsTileStart.transform.position = this.itsLastTilePos;
         this.itsTileStart.transform.eulerAngles = this.itsTileCurrent.itsTile.transform.eulerAngles;
+        this.itsTileStart.Show();
       }
       this.ResetCamera();
     }

@@ -439,7 +439,7 @@ public class BFSimulatorEnemies : KGFObject
 	private void UpdateRotEnemyDest()
 	{
 		Transform aSelfTransform = KGFAccessor.GetObject<BFCharacter>().transform;
-		itsEnemyRotDest = Quaternion.LookRotation(itsEnemyCombatCurrent.transform.position - aSelfTransform.position);
+		itsEnemyRotDest = Quaternion.LookRotation(aSelfTransform.position - itsEnemyCombatCurrent.transform.position);
 	}
 
 	private void UpdateRealCharRot(bool theInstant)

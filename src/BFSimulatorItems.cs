@@ -38,9 +38,22 @@ public class BFSimulatorItems : KGFObject
 
 			int r = 0;
 
+			// Without an unlocked best item the tile gets none; a single one may repeat.
+			int aCountUnlocked = 0;
+			foreach (BFItem aBest in itsItemsBest)
+			{
+				if (!(aBest.itsNeedsFightTutorialsFinished && !itsSimulatorEnemies.GetIsTutorialsFinished()) && !(aBest.itsNeedsMainTutorialsFinished && !itsGUI.itsTutorial.GetIsEndOfTutorialsReached()))
+				{
+					aCountUnlocked++;
+				}
+			}
+			if (aCountUnlocked == 0)
+			{
+				return false;
+			}
+
 			// Loops until it picks a best item that is unlocked and differs from the previous
-			// pick. If only one item qualifies and it was the last pick, or none qualify, this
-			// never ends.
+			// pick, unless it is the only unlocked one.
 			for (;;)
 			{
 				r = UnityEngine.Random.Range(0, itsItemsBest.Length);
@@ -55,7 +68,7 @@ public class BFSimulatorItems : KGFObject
 					continue;
 				}
 
-				if (r != itsLastBestItem)
+				if (r != itsLastBestItem || aCountUnlocked == 1)
 				{
 					break;
 				}

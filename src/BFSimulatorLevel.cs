@@ -182,6 +182,7 @@ public class BFSimulatorLevel : IBFSimulatorLevel
 	public void Clear()
 	{
 		itsPointCurrentPlayer = BFLevel.LevelCoords.zero;
+		itsCurrentRot = 0;
 		for (int i = 0; i < itsTiles.Count; i++)
 		{
 			OnTileRemoved(new TileEventArgs(itsTiles[i].itsCoordsOrig, itsTiles[i].itsCorrdsPlayer, itsTiles[i].itsType,itsTiles[i].itsRotation, itsTiles[i].itsVariation, itsTiles[i].itsMirrored));

@@ -12,6 +12,12 @@ public class BFSwipe : MonoBehaviour
 		itsInventory = KGFAccessor.GetObject<BFInventory>();
 	}
 
+	private void OnDestroy()
+	{
+		EasyTouch.On_SwipeEnd -= EasyTouch_On_SwipeEnd;
+		EasyTouch.On_Swipe -= EasyTouch_On_Swipe;
+	}
+
 	private void EasyTouch_On_Swipe(Gesture theGesture)
 	{
 		// In game, out of combat, with auto pilot on, swipes are ignored.

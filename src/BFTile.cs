@@ -85,9 +85,9 @@ public class BFTile : MonoBehaviour
 	/// </param>
 	public Transform GetEnemyPosition (int theIndex)
 	{
-		// Returns null when the index is past the enemy slots or the slot has no enemy position;
-		// unlike GetHasEnemyPosition this does not check the slot itself for null.
-		if (theIndex < itsEnemies.Length && itsEnemies [theIndex].HasEnemy ()) {
+		// Returns null when the index is past the enemy slots, the slot is unassigned or it has no
+		// enemy position.
+		if (theIndex < itsEnemies.Length && itsEnemies [theIndex] != null && itsEnemies [theIndex].HasEnemy ()) {
 			return itsEnemies [theIndex].GetEnemyPosition ();
 		}
 		return null;

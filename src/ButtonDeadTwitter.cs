@@ -19,7 +19,7 @@ public class ButtonDeadTwitter : ButtonBase
 		string consumerKey     = "YOUR_TWITTER_CONSUMER_KEY";
 		string consumerSecret  = "YOUR_TWITTER_CONSUMER_SECRET";
 
-		// Handlers are added on every Start and never removed here.
+		// Handlers are added on every Start and removed when the button is destroyed.
 		TwitterManager.loginSucceededEvent += loginSucceeded;
 		TwitterManager.loginFailedEvent += OnLoginFailed;
 		TwitterManager.requestDidFailEvent += OnRequestFailed;
@@ -27,6 +27,14 @@ public class ButtonDeadTwitter : ButtonBase
 		
 		// initialize the plugin
 		TwitterAndroid.init( consumerKey, consumerSecret );
+	}
+
+	void OnDestroy ()
+	{
+		TwitterManager.loginSucceededEvent -= loginSucceeded;
+		TwitterManager.loginFailedEvent -= OnLoginFailed;
+		TwitterManager.requestDidFailEvent -= OnRequestFailed;
+		TwitterManager.requestDidFinishEvent -= OnRequestFinished;
 	}
 
 	private void OnRequestFinished(object theResult)

@@ -48,8 +48,7 @@ public class CharacterAnimator : KGFObject, KGFIGui2D
 			Debug.Log (itsAnimationStates [i].name);
 		}
 		
-		// Starts on the second state, while itsActiveAnimationIndex stays 0, so the first click on
-		// "next animation" moves to index 1.
+		// Starts on the second state, so the first click on "next animation" moves to index 2.
 		PlayAnimationByName (itsAnimationStates [1].name);
 		Debug.Log ("ACTIVE: " + itsActiveAnimation);
 	}
@@ -114,6 +113,10 @@ public class CharacterAnimator : KGFObject, KGFIGui2D
 		// crossfade on the next frame.
 		animation.Stop ();
 		itsActiveAnimation = theAnimationName;
+		// The GUI shows the state at the index, so the index follows a known name.
+		if (getAnimationIndex (theAnimationName) != -1) {
+			itsActiveAnimationIndex = getAnimationIndex (theAnimationName);
+		}
 	}
 	
 	/// <summary>
@@ -143,8 +146,8 @@ public class CharacterAnimator : KGFObject, KGFIGui2D
 			}
 			PlayAnimationByIndex (itsActiveAnimationIndex);
 		}
-		// Runs on every GUI pass, so the name always follows the index and overrides any earlier
-		// PlayAnimationByName.
+		// Runs on every GUI pass; PlayAnimationByName keeps the index on its state, so the name
+		// stays.
 		itsActiveAnimation = itsAnimationStates [itsActiveAnimationIndex].name;
 		KGFGUIUtility.Label (itsActiveAnimation);
 		

@@ -62,7 +62,7 @@ public class Cutscene : MonoBehaviour
 			}
 			else
 			{
-				OnFinished();
+				MoveToNextMainScreen();
 			}
 		}
 		else 

@@ -89,7 +89,7 @@ using UnityEngine;
         itsZombie1.animation.CrossFade(itsAnimationAttack1);
         itsZombie2.animation.CrossFade(itsAnimationAttack2);
 
-        iTween.ValueTo(this.gameObject, iTween.Hash("from", 1, "to", 0.1, "time", 5, "onupdate", "UpdateColor"));
+        iTween.ValueTo(this.gameObject, iTween.Hash("from", 1f, "to", 0.1f, "time", 5f, "onupdate", "UpdateColor"));
     }
 
     public void Hide()

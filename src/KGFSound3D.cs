@@ -16,6 +16,11 @@ public class KGFSound3D : MonoBehaviour
         UpdateVolume();
     }
 
+    void OnDestroy()
+    {
+        KGFSoundManager.EventVolumeChanged -= OnVolumeChanged;
+    }
+
     void UpdateVolume()
     {
         // Without a manager, the authored volume stays unchanged.

@@ -34,6 +34,21 @@ public class EditorTests
 	}
 
 	[Fact]
+	public void RandomTilesKeepTheirFlagThroughSaveAndLoadAndAPositionWithoutTileHasVariationZero()
+	{
+		BFLevel aLevel = new BFLevel();
+		aLevel.Deserialize(File.ReadAllText(Path.Combine(AppContext.BaseDirectory, "data", "world0.txt")));
+		BFLevel.LevelCoords aPos = new BFLevel.LevelCoords(0, 2);
+		aLevel.SetTileRandom(aPos, true);
+		aLevel.SetRandomTilesBefore(aPos, 2);
+		BFLevel aLoaded = new BFLevel();
+		aLoaded.Deserialize(aLevel.Serialize());
+		Assert.Equal(-1, aLoaded.GetTileVariation(aPos));
+		Assert.Equal(2, aLoaded.GetRandomTilesBefore(aPos));
+		Assert.Equal(0, aLoaded.GetTileVariation(new BFLevel.LevelCoords(50, 50)));
+	}
+
+	[Fact]
 	public void ClickOnACombatTileCyclesItsEnemy()
 	{
 		string aFile = Path.Combine(Play.NewDataPath(), "level.txt");

@@ -48,6 +48,9 @@ public class FightTests
 	public void LandedAttacksLowerTheEnemyBarAndAWinPlaysTheDeathCutsceneThenTheRunResumes()
 	{
 		Play aPlay = NearFight();
+		aPlay.Do("wait 0.5");
+		Vector3 aToRunner = Steps.Runner.transform.position - Enemy().transform.position;
+		Assert.True(Vector3.Dot(Enemy().transform.forward, aToRunner.normalized) > 0.9f);
 		Transform aBar = Steps.Find("HealthBarOtherForeground").transform;
 		float aWidth = aBar.localScale.x;
 		AttackUntil(aPlay, () => Enemies.GetHealthEnemy() < Enemies.GetMaxHealthEnemy());

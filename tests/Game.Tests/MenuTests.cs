@@ -51,6 +51,7 @@ public class MenuTests
 	public void PauseCountsDownOnContinueAndSavesOnExit()
 	{
 		Play aPlay = Steps.NewRun(Steps.TutorialsOff());
+		Steps.Inventory.AddItem("magnet_coins", 1);
 		aPlay.Do("key Space", "wait 1", "key Escape");
 		Assert.Equal(GameMode.MenuPause, aPlay.Mode);
 		float aDistance = Steps.Controller.GetDistance();
@@ -76,10 +77,18 @@ public class MenuTests
 		aPlay.Do("click ButtonSettingsOK");
 		Assert.Equal(GameMode.MenuPause, aPlay.Mode);
 		int aCoins = Steps.Inventory.GetCoins();
+		// Saved on a device with a decimal comma, the coin magnet's fraction reads back.
+		CultureInfo aCulture = CultureInfo.CurrentCulture;
+		CultureInfo.CurrentCulture = (CultureInfo)CultureInfo.InvariantCulture.Clone();
+		CultureInfo.CurrentCulture.NumberFormat.NumberDecimalSeparator = ",";
 		aPlay.Do("click ButtonMenuPauseExit");
 		Assert.Equal(GameMode.Main, aPlay.Mode);
 		string aSave = File.ReadAllLines(Path.Combine(aPlay.itsDataPath, "save_story_inventory.txt"))[2];
 		Assert.StartsWith(aCoins + ",", aSave);
+		string anInventory = Steps.Inventory.Serialize();
+		Steps.Inventory.DeSerialize(aSave);
+		Assert.Equal(anInventory, Steps.Inventory.Serialize());
+		CultureInfo.CurrentCulture = aCulture;
 	}
 
 	[Fact]

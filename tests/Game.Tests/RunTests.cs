@@ -239,6 +239,8 @@ public class RunTests
 	{
 		Play aPlay = Steps.Arcade("mode_arcade_run", "Run");
 		aPlay.Do("key Space");
+		BFSimulatorItems anItems = Steps.Simulator.itsSimulatorItems;
+		anItems.itsItemsBest = new BFItem[] { anItems.itsItemsBest[0] };
 		Assert.False(Steps.Inventory.GetIsItemDisplayed("weapon_mace"));
 		Assert.True(Steps.Inventory.GetIsItemDisplayed("potion_health"));
 		string aOut = Steps.UntilTile(aPlay, 9);
@@ -247,5 +249,10 @@ public class RunTests
 		// From the 10th tile on, the next added tile with a best-item space gets one.
 		Steps.Until(aPlay, () => CountActive("best_") > 0 || Steps.Simulator.GetCurrentTileIndex() > 25, 80);
 		Assert.Equal(1, CountActive("best_"));
+		// The only best item comes again from the 20th tile on.
+		GameObject aFirst = Frame.GetAllObjects().Find(aGO => aGO.activeInHierarchy && aGO.name.StartsWith("best_"));
+		System.Func<bool> aSecond = () => Frame.GetAllObjects().Exists(aGO => aGO.activeInHierarchy && aGO.name.StartsWith("best_") && aGO != aFirst);
+		Steps.Until(aPlay, () => aSecond() || Steps.Simulator.GetCurrentTileIndex() > 35, 80);
+		Assert.True(aSecond());
 	}
 }

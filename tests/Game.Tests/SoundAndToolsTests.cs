@@ -223,7 +223,7 @@ public class SoundAndToolsTests
 	[Fact]
 	public void CharacterAnimatorStepsThroughClipsWithPrevAndNext()
 	{
-		string anOut = Tools("gui next animation", "gui next animation", "screen", "gui prev animation", "gui prev animation", "gui prev animation", "screen");
+		string anOut = Tools("gui next animation", "screen", "gui prev animation", "gui prev animation", "gui prev animation", "screen");
 		Assert.Contains("animation: run", anOut);
 		Assert.EndsWith("animation: death", anOut.Substring(0, anOut.LastIndexOf("mover")).Trim());
 	}
