@@ -114,8 +114,9 @@ public class CharacterAnimator : KGFObject, KGFIGui2D
 		animation.Stop ();
 		itsActiveAnimation = theAnimationName;
 		// The GUI shows the state at the index, so the index follows a known name.
-		if (getAnimationIndex (theAnimationName) != -1) {
-			itsActiveAnimationIndex = getAnimationIndex (theAnimationName);
+		int index = getAnimationIndex (theAnimationName);
+		if (index != -1) {
+			itsActiveAnimationIndex = index;
 		}
 	}
 	
