@@ -92,7 +92,7 @@ public class BFSimulator : KGFObject
   public string itsSoundDecelerate = "char_decelerate";
   public string itsSoundLeftRight = "sfx_johnhunt_roll_leftright";
 
-  private BFSimulatorLevel itsLevel = new BFSimulatorLevel(3);
+  private BFSimulatorLevel itsLevel = new BFSimulatorLevel(itsMaxPreload);
   private SimulatorMode itsSimulatorMode;
   private KeyCode[] itsKeysToCheck = {
 		KeyCode.LeftArrow,
@@ -140,21 +140,21 @@ public class BFSimulator : KGFObject
   private Vector3 itsLastTilePos;
   private BFTile itsTileStart;
 
-  public BFSimulator.EnemiesByLevel[] itsEnemiesByLevel = new BFSimulator.EnemiesByLevel[4];
+  public EnemiesByLevel[] itsEnemiesByLevel = new EnemiesByLevel[4];
 
   public KGFDelegate EventLevelFinished = new KGFDelegate();
 
   private void Start()
   {
-    this.itsLevel.EventTileAdded += new Action<object, EventArgs>(this.OnTileAdded);
-    this.itsLevel.EventTileRemoved += new Action<object, EventArgs>(this.OnTileRemoved);
-    this.itsLevel.EventTileCurrentChanged += new Action<object, EventArgs>(this.OnTileCurrentChanged);
-    this.itsLevel.EventLevelFinished += new Action<object, EventArgs>(this.OnLevelFinished);
+    this.itsLevel.EventTileAdded += this.OnTileAdded;
+    this.itsLevel.EventTileRemoved += this.OnTileRemoved;
+    this.itsLevel.EventTileCurrentChanged += this.OnTileCurrentChanged;
+    this.itsLevel.EventLevelFinished += this.OnLevelFinished;
 
     this.itsSimulatorItems.SetLevel(this.itsLevel);
     this.itsSimulatorEnemies.SetLevel(this.itsLevel);
-    this.itsSimulatorEnemies.EventCombatEndOK += new Action<object, EventArgs>(this.OnCombatEndOK);
-    this.itsSimulatorEnemies.EventCombatEndDead += new Action<object, EventArgs>(this.OnCombatEndDead);
+    this.itsSimulatorEnemies.EventCombatEndOK += this.OnCombatEndOK;
+    this.itsSimulatorEnemies.EventCombatEndDead += this.OnCombatEndDead;
   }
 
   private void Update()
@@ -204,7 +204,7 @@ public class BFSimulator : KGFObject
   private void OnCombatEndOK(object theSender, EventArgs theArgs)
   {
     BFGameController.SetGameMode(BFGameController.GameMode.InGame);
-    this.SetModeCharacter(BFSimulator.MovementType.Run);
+    this.SetModeCharacter(MovementType.Run);
   }
 
   private void OnCombatEndDead(object theSender, EventArgs theArgs)
@@ -216,12 +216,12 @@ public class BFSimulator : KGFObject
   {
     BFSimulatorLevel.TileEventArgs eventArgs = (BFSimulatorLevel.TileEventArgs) theArgs;
     // Tile coords are in tile units, and each tile is 60 world units.
-    BFTile itsTile = this.AddTile(eventArgs.itsType, eventArgs.itsVariation, true, BFLevel.LevelToWorld(eventArgs.itsPositionPlayer) * itsTileSize, eventArgs.itsRot, eventArgs.itsMirrored);
-    this.itsListTilesInUse.Add(itsTile);
-    BFTileInstance instance = new BFTileInstance(itsTile, eventArgs.itsPositionLevel);
+    BFTile tile = this.AddTile(eventArgs.itsType, eventArgs.itsVariation, true, BFLevel.LevelToWorld(eventArgs.itsPositionPlayer) * itsTileSize, eventArgs.itsRot, eventArgs.itsMirrored);
+    this.itsListTilesInUse.Add(tile);
+    BFTileInstance instance = new BFTileInstance(tile, eventArgs.itsPositionLevel);
     this.itsLevel.SetData(eventArgs.itsPositionLevel, instance);
-    this.itsSimulatorEnemies.AddEnemies(eventArgs.itsPositionLevel, itsTile);
-    this.itsSimulatorItems.AddItems(eventArgs.itsPositionLevel, itsTile);
+    this.itsSimulatorEnemies.AddEnemies(eventArgs.itsPositionLevel, tile);
+    this.itsSimulatorItems.AddItems(eventArgs.itsPositionLevel, tile);
 
     // Every 10th tile index, best items are placed once per index. If placing fails, the retry
     // flag carries the attempt to the next added tile.
@@ -231,7 +231,7 @@ public class BFSimulator : KGFObject
       {
         itsRememberBestItemPlacement = false;
 
-        if (!itsSimulatorItems.AddBestItems(eventArgs.itsPositionLevel, itsTile))
+        if (!itsSimulatorItems.AddBestItems(eventArgs.itsPositionLevel, tile))
         {
           itsRememberBestItemPlacement = true;
         }
@@ -387,13 +387,9 @@ public class BFSimulator : KGFObject
     this.itsSimulatorEnemies.Clear();
     this.itsLevel.Clear();
     this.Reset();
-    using (List<BFTile>.Enumerator enumerator = this.itsListAllTileInstances.GetEnumerator())
+    foreach (BFTile tile in this.itsListAllTileInstances)
     {
-      while (enumerator.MoveNext())
-      {
-        BFTile current = enumerator.Current;
-        UnityEngine.Object.Destroy(current.gameObject);
-      }
+      UnityEngine.Object.Destroy(tile.gameObject);
     }
 
     this.itsListAllTileInstances.Clear();
@@ -405,10 +401,10 @@ public class BFSimulator : KGFObject
   {
     if (this.itsInventory != null)
     {
-      bool bol = this.itsInventory.GetIsAutoPilot();
-      if (bol != this.itsAutopilotActiveSave)
+      bool autoPilot = this.itsInventory.GetIsAutoPilot();
+      if (autoPilot != this.itsAutopilotActiveSave)
       {
-        this.itsAutopilotActiveSave = bol;
+        this.itsAutopilotActiveSave = autoPilot;
         // When autopilot ends, speed drops to 0 and then eases back up, since autopilot movement
         // was 1.7 times faster.
         if (!this.itsAutopilotActiveSave)
@@ -428,7 +424,7 @@ public class BFSimulator : KGFObject
           itsSoundManager.PlaySFX(itsSoundDecelerate);
         }
 
-        this.SetModeCharacter(BFSimulator.MovementType.Walk);
+        this.SetModeCharacter(MovementType.Walk);
         if (this.itsGUI)
         {
           this.itsSoundManager.Reset(this.itsGUI.itsMusicExhausted);
@@ -436,7 +432,7 @@ public class BFSimulator : KGFObject
         }
       }
     }
-    else if (((this.itsCharacter.GetStamina() > 0f) && (this.itsMovementType == BFSimulator.MovementType.Walk)) && (! this.itsMaxModeWalk))
+    else if (((this.itsCharacter.GetStamina() > 0f) && (this.itsMovementType == MovementType.Walk)) && (! this.itsMaxModeWalk))
     {
       if (BFGameController.GetGameMode() == BFGameController.GameMode.InGame)
       {
@@ -467,12 +463,12 @@ public class BFSimulator : KGFObject
         this.itsCharacter.Walk();
         this.itsSpeedTarget = this.itsSpeedWalk;
       }
-      else if (this.itsMovementType == BFSimulator.MovementType.Run)
+      else if (this.itsMovementType == MovementType.Run)
       {
         this.itsCharacter.Run();
         this.itsSpeedTarget = this.itsSpeedRun;
       }
-      else if (this.itsMovementType == BFSimulator.MovementType.Combat)
+      else if (this.itsMovementType == MovementType.Combat)
       {
         this.itsCharacter.Idle();
         this.itsSpeedTarget = 0f;
@@ -560,7 +556,7 @@ public class BFSimulator : KGFObject
     }
     if (BFGameController.GetGameMode() == BFGameController.GameMode.InGame)
     {
-      if (this.itsMovementType == BFSimulator.MovementType.Combat)
+      if (this.itsMovementType == MovementType.Combat)
       {
         this.itsSimulatorEnemies.PressKey(theKey);
       }
@@ -695,7 +691,7 @@ public class BFSimulator : KGFObject
     this.itsEnemyWorld = 0f;
     this.itsCurrentTileIndex = 0;
     this.itsDeadOnPathEnd = false;
-    this.itsSideWalkDistanceDest = BFSimulator.SideWayType.Middle;
+    this.itsSideWalkDistanceDest = SideWayType.Middle;
     this.itsSideWalkDistance = (int) this.itsSideWalkDistanceDest;
     if (this.itsGOFloorCollider != null)
     {
@@ -773,11 +769,11 @@ public class BFSimulator : KGFObject
       BFTile tilePrefabByType = this.GetTilePrefabByType(theTileType, theVariation);
       if (tilePrefabByType != null)
       {
-        GameObject item = (GameObject) UnityEngine.Object.Instantiate(tilePrefabByType.gameObject);
-				BFTile component = item.GetComponent<BFTile>();
-				component.transform.parent = base.transform;
-				this.itsListAllTileInstances.Add(component);
-				unusedTile = item.GetComponent<BFTile>();
+        GameObject tileObject = (GameObject) UnityEngine.Object.Instantiate(tilePrefabByType.gameObject);
+				BFTile tile = tileObject.GetComponent<BFTile>();
+				tile.transform.parent = base.transform;
+				this.itsListAllTileInstances.Add(tile);
+				unusedTile = tile;
 			}
 			else
 			{
@@ -815,9 +811,9 @@ public class BFSimulator : KGFObject
 		{
 			list.Add(this.itsTransformCharacter.position);
 		}
-		foreach (Transform current in thePath)
+		foreach (Transform point in thePath)
 		{
-			list.Add(current.position);
+			list.Add(point.position);
 		}
 		this.itsLastPathList = this.itsCurrentPathList;
 		this.itsCurrentPathList = list.ToArray();
@@ -847,7 +843,7 @@ public class BFSimulator : KGFObject
     {
       return;
     }
-    if (this.itsMovementType == BFSimulator.MovementType.Combat)
+    if (this.itsMovementType == MovementType.Combat)
     {
       return;
     }
@@ -856,19 +852,18 @@ public class BFSimulator : KGFObject
       if (this.itsCurrentPercent < 1f)
       {
         // This samples the chord over the next 1% of the spline. If the spline is locally shorter
-        // than its average, num2/itsDistance exceeds 1 and progress speeds up. The factor is only
+        // than its average, averageLength/chordLength exceeds 1 and progress speeds up. The factor is only
         // refreshed while below 1, so the last value is kept at the end.
-        float itsDistance = Vector3.Distance(iTween.PointOnPath(this.itsCurrentPathList, this.itsCurrentPercent), iTween.PointOnPath(this.itsCurrentPathList, this.itsCurrentPercent + 0.01f));
-        float num2 = this.itsCurrentPathLength * 0.01f;
-        this.itsSpeedPercentDistortion = num2 / itsDistance;
+        float chordLength = Vector3.Distance(iTween.PointOnPath(this.itsCurrentPathList, this.itsCurrentPercent), iTween.PointOnPath(this.itsCurrentPathList, this.itsCurrentPercent + 0.01f));
+        float averageLength = this.itsCurrentPathLength * 0.01f;
+        this.itsSpeedPercentDistortion = averageLength / chordLength;
       }
       // Progress is a spline fraction, so speed is divided by the path length; the distortion
       // factor makes the world-space speed steady. Example: speed 0.4 at 60 fps on a 60-unit path
       // gives about 0.00011 per frame before distortion.
-      float num3 = (Time.deltaTime * this.GetCurrentSpeed()) / this.itsCurrentPathLength;
-      float num4 = num3 * this.itsSpeedPercentDistortion;
+      float step = (Time.deltaTime * this.GetCurrentSpeed()) / this.itsCurrentPathLength;
       // The clamp to [0,1] lets the later "== 1f" test be exact equality.
-      this.itsCurrentPercent = Mathf.Clamp(this.itsCurrentPercent + num4, 0f, 1f);
+      this.itsCurrentPercent = Mathf.Clamp(this.itsCurrentPercent + step * this.itsSpeedPercentDistortion, 0f, 1f);
     }
     // Once per tile, past halfway, the trailing tile is released and the respawn start tile is
     // hidden. itsCleanupDone is cleared again only on tile advance.
@@ -913,19 +908,19 @@ public class BFSimulator : KGFObject
     {
       return;
     }
-    SideWayType? nullable = null;
+    SideWayType? sideWay = null;
     switch (theKey)
     {
       case KeyCode.RightArrow:
         // Right lowers the lane value and Left raises it. The enum holds Left = 1, Middle = 0,
         // Right = -1, so stepping by one moves one lane and the end lanes cannot be passed.
-        if (this.itsSideWalkDistanceDest != BFSimulator.SideWayType.Right) {
-          nullable = (BFSimulator.SideWayType)((int)this.itsSideWalkDistanceDest - 1);
+        if (this.itsSideWalkDistanceDest != SideWayType.Right) {
+          sideWay = (SideWayType)((int)this.itsSideWalkDistanceDest - 1);
         }
         break;
       case KeyCode.LeftArrow:
-        if (this.itsSideWalkDistanceDest != BFSimulator.SideWayType.Left) {
-          nullable = (BFSimulator.SideWayType)((int)this.itsSideWalkDistanceDest + 1);
+        if (this.itsSideWalkDistanceDest != SideWayType.Left) {
+          sideWay = (SideWayType)((int)this.itsSideWalkDistanceDest + 1);
         }
         break;
       case KeyCode.UpArrow:
@@ -935,38 +930,38 @@ public class BFSimulator : KGFObject
         this.itsCharacter.Roll();
         break;
     }
-    if (nullable.HasValue)
+    if (sideWay.HasValue)
     {
       // The target lane is accepted only when the global sideways rule allows it. "All" allows
       // every lane here.
-      if (((nullable.GetValueOrDefault() == BFSimulator.SideWayType.Left) && nullable.HasValue))
+      if (sideWay == SideWayType.Left)
       {
           if ((BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.All) ||
             (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.Left)  ||
             (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.LeftMiddle))
           {
-            this.itsSideWalkDistanceDest = (BFSimulator.SideWayType) nullable;
+            this.itsSideWalkDistanceDest = sideWay.Value;
             this.itsSoundManager.PlaySFX(this.itsSoundLeftRight);
           }
       }
-      if (((nullable.GetValueOrDefault() == BFSimulator.SideWayType.Middle) && nullable.HasValue))
+      if (sideWay == SideWayType.Middle)
       {
         if ((BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.All)   ||
           (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.Middle) ||
           (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.LeftMiddle) ||
           (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.MiddleRight))
         {
-          this.itsSideWalkDistanceDest = (BFSimulator.SideWayType) nullable;
+          this.itsSideWalkDistanceDest = sideWay.Value;
           this.itsSoundManager.PlaySFX(this.itsSoundLeftRight);
         }
       }
-      if (((nullable.GetValueOrDefault() == BFSimulator.SideWayType.Right) && nullable.HasValue))
+      if (sideWay == SideWayType.Right)
       {
         if ((BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.All)  ||
             (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.Right) ||
             (BFChangeAllowedSideways.itsAllowedSideWaysAll == BFChangeAllowedSideways.AllowedSidewaysType.MiddleRight))
         {
-          this.itsSideWalkDistanceDest = (BFSimulator.SideWayType) nullable;
+          this.itsSideWalkDistanceDest = sideWay.Value;
           this.itsSoundManager.PlaySFX(this.itsSoundLeftRight);
         }
       }
@@ -977,12 +972,12 @@ public class BFSimulator : KGFObject
   {
     // The lane position eases toward the target at 5 lane units per second and snaps once within
     // 0.1, so it reaches exactly -1, 0 or 1.
-    this.itsSideWalkDistance = UnityEngine.Mathf.MoveTowards(this.itsSideWalkDistance, (float) (int) ((float) (this.itsSideWalkDistanceDest)), (this.itsSideWalkChangeSpeed * Time.deltaTime));
+    this.itsSideWalkDistance = Mathf.MoveTowards(this.itsSideWalkDistance, (float) this.itsSideWalkDistanceDest, (this.itsSideWalkChangeSpeed * Time.deltaTime));
     if (Math.Abs((int) this.itsSideWalkDistanceDest - this.itsSideWalkDistance) < 0.1f)
 		{
-			this.itsSideWalkDistance = (int) ((float) (this.itsSideWalkDistanceDest));
+			this.itsSideWalkDistance = (int) this.itsSideWalkDistanceDest;
 		}
-		if (this.itsMovementType == BFSimulator.MovementType.Combat)
+		if (this.itsMovementType == MovementType.Combat)
 		{
 			if (this.itsCharacter.GetEvadePositionID() == 0)
 			{
@@ -993,11 +988,11 @@ public class BFSimulator : KGFObject
 				this.itsUpAngleDest = -15f;
 			}
 		}
-		else if (this.itsSideWalkDistanceDest == BFSimulator.SideWayType.Left)
+		else if (this.itsSideWalkDistanceDest == SideWayType.Left)
 		{
 			this.itsUpAngleDest = -10f;
 		}
-		else if (this.itsSideWalkDistanceDest == BFSimulator.SideWayType.Right)
+		else if (this.itsSideWalkDistanceDest == SideWayType.Right)
 		{
 			this.itsUpAngleDest = 10f;
 		}
@@ -1007,7 +1002,7 @@ public class BFSimulator : KGFObject
     }
     // The camera and body roll into the lane change: ±10° for side lanes and ±15° for combat
     // evasion, smoothed over 0.2 s.
-    this.itsUpAngle = UnityEngine.Mathf.SmoothDamp(this.itsUpAngle, (float) (int) this.itsUpAngleDest, ref this.itsUpAngleSpeed, this.itsUpAngleTime);
+    this.itsUpAngle = Mathf.SmoothDamp(this.itsUpAngle, this.itsUpAngleDest, ref this.itsUpAngleSpeed, this.itsUpAngleTime);
     if (this.itsTranformUpVector != null)
     {
       this.itsTranformUpVector.localRotation = Quaternion.Euler(0f, 0f, this.itsUpAngle);
@@ -1020,8 +1015,7 @@ public class BFSimulator : KGFObject
     // The cross with up gives the horizontal perpendicular to the path. Left = 1 and Right = -1
     // pick its side, scaled by the tile's maximum lane offset.
     Vector3 normalized = Vector3.Cross(dir, Vector3.up).normalized;
-    Vector3 add = normalized * this.itsSideWalkDistance * (float)BFTile.itsSideWayMaxDistance ;
-    return add;
+    return normalized * this.itsSideWalkDistance * BFTile.itsSideWayMaxDistance;
   }
 
   public void ProhibitSideWayChange(bool theProhibited)
@@ -1035,32 +1029,32 @@ public class BFSimulator : KGFObject
     {
       // The look-ahead is taken 0.1 forward along the spline. Near the end the previous point is
       // used instead, so the sideways offset still has a direction.
-      Vector3 itsPlayerPos = iTween.PointOnPath(this.itsCurrentPathList, this.itsCurrentPercent);
+      Vector3 playerPos = iTween.PointOnPath(this.itsCurrentPathList, this.itsCurrentPercent);
         
-      Vector3 itsPlayerLookAt;
+      Vector3 playerLookAt;
       if (this.itsCurrentPercent + 0.1f > 1f)
       {
-        Vector3 itsPointOnPath = iTween.PointOnPath(this.itsCurrentPathList, this.itsCurrentPercent - 0.1f);
-        itsPlayerLookAt = itsPlayerPos + this.GetAddVector(itsPointOnPath, itsPlayerPos);
+        Vector3 pointBehind = iTween.PointOnPath(this.itsCurrentPathList, this.itsCurrentPercent - 0.1f);
+        playerLookAt = playerPos + this.GetAddVector(pointBehind, playerPos);
       }
       else
       {
-        Vector3 itsPathPos = iTween.PointOnPath(this.itsCurrentPathList, this.itsCurrentPercent + 0.1f);
-        itsPlayerLookAt = itsPlayerPos + this.GetAddVector(itsPlayerPos, itsPathPos);
+        Vector3 pointAhead = iTween.PointOnPath(this.itsCurrentPathList, this.itsCurrentPercent + 0.1f);
+        playerLookAt = playerPos + this.GetAddVector(playerPos, pointAhead);
       }
       // The body and camera are turned only while moving, so a stopped runner keeps its facing
       // until the block below.
       if (this.itsSpeedCurrent > 0f)
       {
-        this.itsTransformCharacter.LookAt(itsPlayerLookAt);
-        this.itsTransformCameraRootDefault.LookAt(itsPlayerPos);
+        this.itsTransformCharacter.LookAt(playerLookAt);
+        this.itsTransformCameraRootDefault.LookAt(playerPos);
       }
-      this.itsTransformCameraRootDefault.position = itsPlayerPos;
+      this.itsTransformCameraRootDefault.position = playerPos;
       // The character is placed at the lane-offset point, not on the spline itself. The camera
       // root stays on the spline.
-      this.itsTransformCharacter.position = itsPlayerLookAt;
+      this.itsTransformCharacter.position = playerLookAt;
       float y = this.itsTransformCameraLookAt.position.y;
-      this.itsTransformCameraLookAt.position = new Vector3(itsPlayerPos.x, y, itsPlayerPos.z);
+      this.itsTransformCameraLookAt.position = new Vector3(playerPos.x, y, playerPos.z);
       Vector3 euler = this.itsTransformCameraRootDefault.eulerAngles;
       euler.z = this.itsUpAngle;
       this.itsTransformCameraRootDefault.eulerAngles = euler;
@@ -1072,10 +1066,10 @@ public class BFSimulator : KGFObject
       // spline.
       if (this.itsSpeedCurrent == 0f && this.itsCurrentPercent + 0.1f < 1f)
       {
-        Vector3 itsFrontPos = iTween.PointOnPath(this.itsCurrentPathList, this.itsCurrentPercent + 0.1f);
-        itsPlayerLookAt = itsFrontPos + this.GetAddVector(itsFrontPos, itsFrontPos);
-        this.itsTransformCharacter.LookAt(itsPlayerLookAt);
-        this.itsTransformCameraRootDefault.LookAt(itsFrontPos);
+        Vector3 frontPos = iTween.PointOnPath(this.itsCurrentPathList, this.itsCurrentPercent + 0.1f);
+        playerLookAt = frontPos + this.GetAddVector(frontPos, frontPos);
+        this.itsTransformCharacter.LookAt(playerLookAt);
+        this.itsTransformCameraRootDefault.LookAt(frontPos);
       }
 
     }
@@ -1086,21 +1080,20 @@ public class BFSimulator : KGFObject
     if (this.itsTileCurrent != null && this.itsEnemyStarted)
     {
       bool active = true;
-      if (this.itsMovementType == BFSimulator.MovementType.Combat)
+      if (this.itsMovementType == MovementType.Combat)
       {
         active = false;
       }
-      float maxLevelCount = 1f / this.itsLevel.GetMaxLevel();
+      float tileFraction = 1f / this.itsLevel.GetMaxLevel();
       if (this.itsEnemyFirstPath == null)
       {
-        // Both positions are fractions of the whole level, and maxLevelCount is the fraction one
+        // Both positions are fractions of the whole level, and tileFraction is the fraction one
         // tile covers. The pursuer is only drawn when it is less than one tile behind. Example:
         // with 100 tiles, a gap of 0.005 is half a tile, so it is placed at percent minus 0.5.
         float dist = GetCurrentWorldPercent() - GetEnemyWorldPercent();
-        if (dist < maxLevelCount)
+        if (dist < tileFraction)
         {
-          float calc = dist / maxLevelCount;
-          float percent = this.itsCurrentPercent - calc;
+          float percent = this.itsCurrentPercent - dist / tileFraction;
           // A negative percent means the pursuer is still on the previous path, so it wraps into
           // itsLastPathList at 1 + percent. If both paths start at the same point, the path was
           // only re-cached on this tile by a turn, and the enemy is hidden instead.
@@ -1112,10 +1105,9 @@ public class BFSimulator : KGFObject
             }
             else
             {
-              float percent2 = 1f + percent;
               if (this.itsTransformEnemy != null)
               {
-                this.itsTransformEnemy.position = iTween.PointOnPath(this.itsLastPathList, percent2);
+                this.itsTransformEnemy.position = iTween.PointOnPath(this.itsLastPathList, 1f + percent);
               }
             }
           }
@@ -1133,12 +1125,12 @@ public class BFSimulator : KGFObject
       {
         // Before the first tile is left, the pursuer follows the first tile's stored path. When it
         // passes the end of that tile it switches to the relative placement above.
-        float num3 = GetEnemyWorldPercent() / maxLevelCount;
-        if (num3 < 1f)
+        float firstPathPercent = GetEnemyWorldPercent() / tileFraction;
+        if (firstPathPercent < 1f)
         {
           if (this.itsTransformEnemy != null)
           {
-            this.itsTransformEnemy.position = iTween.PointOnPath(this.itsEnemyFirstPath, num3);
+            this.itsTransformEnemy.position = iTween.PointOnPath(this.itsEnemyFirstPath, firstPathPercent);
           }
         }
         else
@@ -1171,7 +1163,7 @@ public class BFSimulator : KGFObject
 
   public bool TrapEnter(BFTrap theTrap)
   {
-    bool flag2 = false;
+    bool died = false;
     this.itsTrapActive = theTrap;
     // Instant-death traps kill unless autopilot is active. The direction sign and floor flag pick
     // the ragdoll throw.
@@ -1196,19 +1188,19 @@ public class BFSimulator : KGFObject
         {
           this.Die(0f, true);
         }
-        flag2 = true;
+        died = true;
       }
     }
     else if (this.itsTestMode)
     {
       this.PressCorrectKey();
     }
-    return flag2;
+    return died;
   }
 
   public bool TrapExit(BFTrap theTrap)
   {
-    bool flag2 = false;
+    bool died = false;
     if (this.itsTileCurrent == null)
     {
       return false;
@@ -1217,15 +1209,15 @@ public class BFSimulator : KGFObject
     {
       // When walking with no turn chosen by the trap's exit, the turn is picked automatically:
       // right for a right-only turn, otherwise left.
-      if (!this.itsTileCurrent.itsTurnChoice.HasValue && (this.itsMovementType == BFSimulator.MovementType.Walk))
+      if (!this.itsTileCurrent.itsTurnChoice.HasValue && (this.itsMovementType == MovementType.Walk))
       {
         if (theTrap.itsType == BFTrap.TrapType.TurnRight)
         {
-          this.itsTileCurrent.itsTurnChoice = (LinkDirection)LinkDirection.Right;
+          this.itsTileCurrent.itsTurnChoice = LinkDirection.Right;
         }
         else
         {
-          this.itsTileCurrent.itsTurnChoice = (LinkDirection)LinkDirection.Left;
+          this.itsTileCurrent.itsTurnChoice = LinkDirection.Left;
         }
         this.itsLevel.SetDecision(this.itsTileCurrent.itsLevelCoords, this.itsTileCurrent.itsTurnChoice.Value);
       }
@@ -1258,11 +1250,11 @@ public class BFSimulator : KGFObject
 			if (this.itsTrapActive.itsType == BFTrap.TrapType.Slide)
 			{
 				this.Die(1f, this.itsTrapActive.itsType != BFTrap.TrapType.Jump);
-				flag2 = true;
+				died = true;
 			}
 			this.itsTrapActive = null;
 		}
-		return flag2;
+		return died;
 	}
 
 	private void UpdateTrap()
@@ -1277,11 +1269,11 @@ public class BFSimulator : KGFObject
 		}
 		// While moving, a ForceRun or ForceWalk trap kills the runner if it is in the other
 		// movement mode.
-		if (this.itsTrapActive.itsType == BFTrap.TrapType.ForceRun && this.itsMovementType != BFSimulator.MovementType.Run)
+		if (this.itsTrapActive.itsType == BFTrap.TrapType.ForceRun && this.itsMovementType != MovementType.Run)
 		{
 			this.Die(1f, true);
 		}
-		else if (this.itsTrapActive.itsType == BFTrap.TrapType.ForceWalk && this.itsMovementType != BFSimulator.MovementType.Walk)
+		else if (this.itsTrapActive.itsType == BFTrap.TrapType.ForceWalk && this.itsMovementType != MovementType.Walk)
 		{
 			this.Die(1f, true);
 		}
@@ -1308,11 +1300,11 @@ public class BFSimulator : KGFObject
 				{
 					if (this.itsTilePrefabs[i].itsType != BFLevel.TileType.End || j <= 0)
 					{
-						GameObject item = (GameObject) UnityEngine.Object.Instantiate(this.itsTilePrefabs[i].gameObject);
-						BFTile component = item.GetComponent<BFTile>();
-						component.transform.parent = base.transform;
-						this.itsListAllTileInstances.Add(component);
-						component.Hide();
+						GameObject tileObject = (GameObject) UnityEngine.Object.Instantiate(this.itsTilePrefabs[i].gameObject);
+						BFTile tile = tileObject.GetComponent<BFTile>();
+						tile.transform.parent = base.transform;
+						this.itsListAllTileInstances.Add(tile);
+						tile.Hide();
 					}
 				}
 			}
@@ -1324,9 +1316,9 @@ public class BFSimulator : KGFObject
         if (!this.itsTestMode)
         {
             itsSoundManager.Reset("music_combat");
-            this.SetModeCharacter(BFSimulator.MovementType.Combat);
+            this.SetModeCharacter(MovementType.Combat);
             this.itsSimulatorEnemies.SetEnemy(theEnemy);
-            this.itsSideWalkDistanceDest = BFSimulator.SideWayType.Middle;
+            this.itsSideWalkDistanceDest = SideWayType.Middle;
             // Entering combat recenters the lane. The attack tutorial shows only for the first two
             // enemies, and only in test mode does nothing happen.
             this.itsCharacter.ResetRepresentation();
@@ -1415,8 +1407,8 @@ public class BFSimulator : KGFObject
       }
       // Close combat (under 18 units) pins the pursuer a quarter tile behind the current tile,
       // never below 0, and skips its advance and the catch test.
-      float a = Vector3.Distance(this.itsTransformEnemy.position, this.itsCharacter.GetTransform().position);
-      if (this.itsMovementType == BFSimulator.MovementType.Combat && a < 18f)
+      float distance = Vector3.Distance(this.itsTransformEnemy.position, this.itsCharacter.GetTransform().position);
+      if (this.itsMovementType == MovementType.Combat && distance < 18f)
       {
         this.itsEnemyWorld = itsCurrentTileIndex - 0.25f;
         if (this.itsEnemyWorld < 0f)
@@ -1427,7 +1419,7 @@ public class BFSimulator : KGFObject
       }
       // Within 5 units the pursuer slows to 0.1 tiles per second, otherwise it moves at 0.25. This
       // slows the catch-up at close range.
-      if (a < 5f)
+      if (distance < 5f)
       {
         this.itsEnemySpeed = 0.1f;
       }
@@ -1449,7 +1441,7 @@ public class BFSimulator : KGFObject
         // pursuer's fraction reaches the runner's.
         if (this.GetCurrentWorldPercent() <= this.GetEnemyWorldPercent())
         {
-          if (this.itsMovementType == BFSimulator.MovementType.Combat)
+          if (this.itsMovementType == MovementType.Combat)
           {
             this.itsSimulatorEnemies.StopCombat(true);
           }
