@@ -179,7 +179,7 @@ public class BFLevel
     /// theCount 10 gives columns x = 0, 2, 4, 6, 8. theCount must be even, otherwise nothing
     /// happens apart from the log.
     /// </summary>
-    public void GenerateRandom(int theCount, int[] theCountStraightVariations, int itsVariationCombatNear, int itsVariationCombatFar, string[] itsEnemiesNear, string[] itsEnemiesFar, ArcadeModeType theType)
+    public void GenerateRandom(int theCount, int[] theCountStraightVariations, int theVariationCombatNear, int theVariationCombatFar, string[] theEnemiesNear, string[] theEnemiesFar, ArcadeModeType theType)
     {
         const int width = 2;
 
@@ -268,15 +268,15 @@ public class BFLevel
                     if (lEnemyKind < 0.4f)
                     {
                         // The enemy arrays must not be empty, or the indexing throws.
-                        int lIndex = UnityEngine.Random.Range(0, itsEnemiesNear.Length);
-                        SetTileVariation(lPos, itsVariationCombatNear);
-                        SetTileEnemy(lPos, itsEnemiesNear[lIndex]);
+                        int lIndex = UnityEngine.Random.Range(0, theEnemiesNear.Length);
+                        SetTileVariation(lPos, theVariationCombatNear);
+                        SetTileEnemy(lPos, theEnemiesNear[lIndex]);
                     }
                     else if (lEnemyKind < 0.8f)
                     {
-                        int lIndex = UnityEngine.Random.Range(0, itsEnemiesFar.Length);
-                        SetTileVariation(lPos, itsVariationCombatFar);
-                        SetTileEnemy(lPos, itsEnemiesFar[lIndex]);
+                        int lIndex = UnityEngine.Random.Range(0, theEnemiesFar.Length);
+                        SetTileVariation(lPos, theVariationCombatFar);
+                        SetTileEnemy(lPos, theEnemiesFar[lIndex]);
                     }
                 }
                 else
@@ -285,16 +285,16 @@ public class BFLevel
                     // far, near, and so on.
                     if (fightType == 0)
                     {
-                        int lIndex = UnityEngine.Random.Range(0, itsEnemiesNear.Length);
-                        SetTileVariation(lPos, itsVariationCombatNear);
-                        SetTileEnemy(lPos, itsEnemiesNear[lIndex]);
+                        int lIndex = UnityEngine.Random.Range(0, theEnemiesNear.Length);
+                        SetTileVariation(lPos, theVariationCombatNear);
+                        SetTileEnemy(lPos, theEnemiesNear[lIndex]);
                         fightType = 1;
                     }
                     else
                     {
-                        int lIndex = UnityEngine.Random.Range(0, itsEnemiesFar.Length);
-                        SetTileVariation(lPos, itsVariationCombatFar);
-                        SetTileEnemy(lPos, itsEnemiesFar[lIndex]);
+                        int lIndex = UnityEngine.Random.Range(0, theEnemiesFar.Length);
+                        SetTileVariation(lPos, theVariationCombatFar);
+                        SetTileEnemy(lPos, theEnemiesFar[lIndex]);
                         fightType = 0;
                     }
                 }
@@ -330,8 +330,7 @@ public class BFLevel
 
     public string GetTileEnemy(LevelCoords thePosition, int theIndex)
     {
-        Tile lTile = itsTiles[thePosition];
-        return lTile.itsEnemy;
+        return itsTiles[thePosition].itsEnemy;
     }
 
     public void Clear()
@@ -719,14 +718,14 @@ public class BFLevel
     public void Randomize()
     {
         KGFDebug.Log("Randomize()");
-        foreach (Tile l in itsTiles.Values)
+        foreach (Tile lTile in itsTiles.Values)
         {
-            if (l.itsRandom)
+            if (lTile.itsRandom)
             {
                 KGFDebug.Log(" - found random");
                 TileType[] lTilePool = new[] { TileType.Left, TileType.Right, TileType.Straight };
                 TileType lNewType = lTilePool[UnityEngine.Random.Range(0, lTilePool.Length)];
-                l.itsType = lNewType;
+                lTile.itsType = lNewType;
             }
         }
     }
@@ -754,18 +753,14 @@ public class BFLevel
             {
                 if (lTile.itsLinkManual[i] != LevelCoords.zero)
                 {
-                    LinkDirection lDir = (LinkDirection)i;
-                    TileNext lNext = new TileNext(lDir, lTile.itsLinkManual[i], lTile.itsRandomTilesBefore);
-                    lNextTiles.Add(lNext);
+                    lNextTiles.Add(new TileNext((LinkDirection)i, lTile.itsLinkManual[i], lTile.itsRandomTilesBefore));
                 }
             }
             for (int i = 0; i < 3; i++)
             {
                 if (lTile.itsLinkAutoCache[i] != LevelCoords.zero)
                 {
-                    LinkDirection lDir = (LinkDirection)i;
-                    TileNext lNext = new TileNext(lDir, lTile.itsLinkAutoCache[i], lTile.itsRandomTilesBefore);
-                    lNextTiles.Add(lNext);
+                    lNextTiles.Add(new TileNext((LinkDirection)i, lTile.itsLinkAutoCache[i], lTile.itsRandomTilesBefore));
                 }
             }
         }

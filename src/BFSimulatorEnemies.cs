@@ -124,9 +124,9 @@ public class BFSimulatorEnemies : KGFObject
 	{
 		// Every pooled enemy is hidden, including ones not stored in the dictionary.
 		itsEnemiesInstances.Clear();
-		foreach(BFEnemy aAll in itsEnemyPool)
+		foreach(BFEnemy aEnemy in itsEnemyPool)
 		{
-			aAll.Hide();
+			aEnemy.Hide();
 		}
 	}
 

@@ -320,8 +320,7 @@ public class BFSimulatorLevel : IBFSimulatorLevel
 	{
 		while (itsTiles.Count < itsPreload)
 		{
-			bool aResult = AddTile();
-			if (!aResult)
+			if (!AddTile())
 			{
 				break;
 			}
@@ -469,9 +468,9 @@ public class BFSimulatorLevel : IBFSimulatorLevel
 	/// The point is reset to the first tile, and OnLevelLoaded runs before refilling so item plans
 	/// exist before tiles are added.
 	/// </summary>
-	public void GenerateRandom(int theCount, int[] theCountStraightVariations, int itsVariationCombatNear, int itsVariationCombatFar, string[] itsEnemiesNear, string[] itsEnemiesFar, BFLevel.ArcadeModeType theType)
+	public void GenerateRandom(int theCount, int[] theCountStraightVariations, int theVariationCombatNear, int theVariationCombatFar, string[] theEnemiesNear, string[] theEnemiesFar, BFLevel.ArcadeModeType theType)
 	{
-		itsLevel.GenerateRandom(theCount, theCountStraightVariations, itsVariationCombatNear, itsVariationCombatFar, itsEnemiesNear, itsEnemiesFar, theType);
+		itsLevel.GenerateRandom(theCount, theCountStraightVariations, theVariationCombatNear, theVariationCombatFar, theEnemiesNear, theEnemiesFar, theType);
 
 		itsPointCurrentLevel = itsLevel.GetFirstTilePosition();
 		OnLevelLoaded();

@@ -168,9 +168,9 @@ public class BFTile : MonoBehaviour
 			}
 		}
 		
-		foreach (Transform oarSpace in itsItemSpacesBestItems) {
-			if (oarSpace != null) {
-				Gizmos.DrawIcon (oarSpace.position, "skull_icon.png");
+		foreach (Transform bestSpace in itsItemSpacesBestItems) {
+			if (bestSpace != null) {
+				Gizmos.DrawIcon (bestSpace.position, "skull_icon.png");
 			}
 		}
 		

@@ -37,18 +37,18 @@ using UnityEngine;
     {
         // True includes inactive children, so emitters under hidden zombies are cleared too.
         var myEmitters = GetComponentsInChildren<ParticleSystem>(true);
-        foreach (ParticleSystem itsEmitter in myEmitters)
+        foreach (ParticleSystem myEmitter in myEmitters)
         {
-            itsEmitter.Clear(true);
+            myEmitter.Clear(true);
         }
     }
 
     void OnDisable()
     {
         var myEmitters = GetComponentsInChildren<ParticleSystem>(true);
-        foreach (ParticleSystem itsEmitter in myEmitters)
+        foreach (ParticleSystem myEmitter in myEmitters)
         {
-            itsEmitter.Clear(true);
+            myEmitter.Clear(true);
         }
     }
 
