@@ -79,8 +79,8 @@ public class BFEditorDisplayEnemies : MonoBehaviour
     }
     void OnEnemyRemove(object theSender, EventArgs theArgs)
     {
-        BFLevel.EnemyChangeEventArgs aTileArgs = (BFLevel.EnemyChangeEventArgs)theArgs;
-        RemoveEnemy(aTileArgs.itsPosition);
+        BFLevel.EnemyChangeEventArgs aEnemyChangeArgs = (BFLevel.EnemyChangeEventArgs)theArgs;
+        RemoveEnemy(aEnemyChangeArgs.itsPosition);
     }
     
     BFEditorEnemyIcon CreateInstance(string theEnemyID)
@@ -172,13 +172,13 @@ public class BFEditorDisplayEnemies : MonoBehaviour
     {
         if(itsLevel.HasTile(thePosition))
         {
-            int aC = GetEnemyNameIndex(itsLevel.GetTileEnemy(thePosition, 0));
+            int aIndex = GetEnemyNameIndex(itsLevel.GetTileEnemy(thePosition, 0));
             
             // Modulo wraps the last enemy back to "no enemy"; for example 3 icons give 4 names,
             // and index 3 goes to 0.
-            aC = (aC + 1) % itsEnemyNames.Count;
+            aIndex = (aIndex + 1) % itsEnemyNames.Count;
             
-            itsLevel.SetTileEnemy(thePosition, itsEnemyNames[aC]);
+            itsLevel.SetTileEnemy(thePosition, itsEnemyNames[aIndex]);
         }
     }
     

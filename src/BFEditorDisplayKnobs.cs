@@ -35,8 +35,8 @@ public class BFEditorDisplayKnobs : MonoBehaviour
 		public readonly BFLevel.LevelCoords itsPosition;
 		public readonly Vector3 itsKnobPosition;
 
-		public KnobEventArgs(Direction theType, BFLevel.LevelCoords thePosition, Vector3 theKnobPosition){
-			itsDir = theType;
+		public KnobEventArgs(Direction theDir, BFLevel.LevelCoords thePosition, Vector3 theKnobPosition){
+			itsDir = theDir;
 			itsPosition = thePosition;
 			itsKnobPosition = theKnobPosition;
 		}

@@ -320,8 +320,8 @@ public class BFGUI : KGFObject
         if (itsCharacter == null)
             return;
 
-        float itsBarWidth = 30;
-        float itsBarBorder = 10;
+        float aBarWidth = 30;
+        float aBarBorder = 10;
 
         // Overlay sprites exist only for maximums from 2 to 8, indexed from 0. Other maximums keep
         // the last sprite.
@@ -330,18 +330,18 @@ public class BFGUI : KGFObject
             itsHealthBarOverlay.spriteName = itsBarTextures2[itsCharacter.GetHealthMax() - 2];
         }
 
-        itsHealthBarForeground.transform.localScale = new Vector3(itsBarWidth * itsCharacter.GetHealth(), 14, 1);
-        itsHealthBarBackground.transform.localScale = new Vector3(itsCharacter.GetHealthMax() * itsBarWidth + itsBarBorder, 30, 1);
-        itsHealthBarOverlay.transform.localScale = new Vector3(itsCharacter.GetHealthMax() * itsBarWidth, 15, 1);
+        itsHealthBarForeground.transform.localScale = new Vector3(aBarWidth * itsCharacter.GetHealth(), 14, 1);
+        itsHealthBarBackground.transform.localScale = new Vector3(itsCharacter.GetHealthMax() * aBarWidth + aBarBorder, 30, 1);
+        itsHealthBarOverlay.transform.localScale = new Vector3(itsCharacter.GetHealthMax() * aBarWidth, 15, 1);
 
         if (itsCharacter.GetStaminaMax() >= 2 && itsCharacter.GetStaminaMax() <= 8)
         {
             itsStaminBarOverlay.spriteName = itsBarTextures2[itsCharacter.GetStaminaMax() - 2];
         }
 
-        itsStaminaBarForeground.transform.localScale = new Vector3(itsBarWidth * itsCharacter.GetStamina(), 14, 1);
-        itsStaminaBarBackground.transform.localScale = new Vector3(itsCharacter.GetStaminaMax() * itsBarWidth + itsBarBorder, 30, 1);
-        itsStaminBarOverlay.transform.localScale = new Vector3(itsCharacter.GetStaminaMax() * itsBarWidth, 15, 1);
+        itsStaminaBarForeground.transform.localScale = new Vector3(aBarWidth * itsCharacter.GetStamina(), 14, 1);
+        itsStaminaBarBackground.transform.localScale = new Vector3(itsCharacter.GetStaminaMax() * aBarWidth + aBarBorder, 30, 1);
+        itsStaminBarOverlay.transform.localScale = new Vector3(itsCharacter.GetStaminaMax() * aBarWidth, 15, 1);
 
         // The enemy bar is shown only in-game while the enemy still has health.
         if (itsSimulatorEnemies.GetHealthEnemy() > 0 && BFGameController.GetGameMode() == BFGameController.GameMode.InGame)
@@ -352,9 +352,9 @@ public class BFGUI : KGFObject
             {
                 itsHealthBarOtherOverlay.spriteName = itsBarTextures2[itsSimulatorEnemies.GetMaxHealthEnemy() - 2];
             }
-            itsHealthBarOtherForeground.transform.localScale = new Vector3(itsBarWidth * itsSimulatorEnemies.GetHealthEnemy(), 14, 1);
-            itsHealthBarOtherBackground.transform.localScale = new Vector3(itsSimulatorEnemies.GetMaxHealthEnemy() * itsBarWidth + itsBarBorder, 30, 1);
-            itsHealthBarOtherOverlay.transform.localScale = new Vector3(itsSimulatorEnemies.GetMaxHealthEnemy() * itsBarWidth, 15, 1);
+            itsHealthBarOtherForeground.transform.localScale = new Vector3(aBarWidth * itsSimulatorEnemies.GetHealthEnemy(), 14, 1);
+            itsHealthBarOtherBackground.transform.localScale = new Vector3(itsSimulatorEnemies.GetMaxHealthEnemy() * aBarWidth + aBarBorder, 30, 1);
+            itsHealthBarOtherOverlay.transform.localScale = new Vector3(itsSimulatorEnemies.GetMaxHealthEnemy() * aBarWidth, 15, 1);
         }
         else
         {

@@ -215,13 +215,13 @@ public class BFInventory : KGFObject
 			if (string.IsNullOrEmpty(item.itsIcon)) continue;
 			if (item.itsDisabled) continue;
 			GameObject goEntry = (GameObject)GameObject.Instantiate(itsEntryOriginal.gameObject);
-			BFInventoryGUIEntry itsEntry = goEntry.GetComponent<BFInventoryGUIEntry>();
-			itsEntry.transform.parent = this.itsEntryGrid.transform;
-			itsEntry.transform.localScale = Vector3.one;
-			itsEntry.name = string.Format("Item{0:00}", ii);
-			itsEntry.gameObject.SetActive(true);
-			itsEntry.SetData(item);
-			item.itsGUIEntry = itsEntry;
+			BFInventoryGUIEntry entry = goEntry.GetComponent<BFInventoryGUIEntry>();
+			entry.transform.parent = this.itsEntryGrid.transform;
+			entry.transform.localScale = Vector3.one;
+			entry.name = string.Format("Item{0:00}", ii);
+			entry.gameObject.SetActive(true);
+			entry.SetData(item);
+			item.itsGUIEntry = entry;
 		}
 		this.itsEntryGrid.sorted = true;
 		this.itsEntryGrid.Reposition();
@@ -823,9 +823,9 @@ public class BFInventory : KGFObject
 		}
 	}
 
-	public bool GetIsItemDisplayed(string itsID)
+	public bool GetIsItemDisplayed(string theID)
 	{
-		InventoryItem item = GetItem(itsID);
+		InventoryItem item = GetItem(theID);
 		if (item != null)
 		{
 			if (!item.itsDisplayInRunArcadeMode)

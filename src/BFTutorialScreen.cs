@@ -73,22 +73,22 @@ public class BFTutorialScreen : MonoBehaviour
 		}
 		
 		
-		List<KeyCode> list = new List<KeyCode> ();
+		List<KeyCode> waitKeys = new List<KeyCode> ();
 		
 		// KeyCode.None means no single wait key is set, so it is left out of the list.
 		if (itsWaitKey != KeyCode.None) {
-			list.Add (itsWaitKey);
+			waitKeys.Add (itsWaitKey);
 		}
 	
 		// The single key comes first, followed by the array keys.
-		list.AddRange (itsWaitKeys);
+		waitKeys.AddRange (itsWaitKeys);
 		// Set before the screen is shown so the new display time applies to this screen.
 		gui.itsTutorial.itsAnimationDisplayTime = itsAnimationDisplayTime;
 		// Zero or a negative display count falls back to a limit of 3.
 		if (itsDisplayCount > 0) {
-			gui.itsTutorial.ShowTutorialScreen (itsID, itsTitle, itsText, itsSpriteNames, list.ToArray (), itsFixedAnimation, itsAnimatedSprite, itsDisplayCount, true, itsDisplayShopButton);
+			gui.itsTutorial.ShowTutorialScreen (itsID, itsTitle, itsText, itsSpriteNames, waitKeys.ToArray (), itsFixedAnimation, itsAnimatedSprite, itsDisplayCount, true, itsDisplayShopButton);
 		} else {
-			gui.itsTutorial.ShowTutorialScreen (itsID, itsTitle, itsText, itsSpriteNames, list.ToArray (), itsFixedAnimation, itsAnimatedSprite, 3, true, itsDisplayShopButton);
+			gui.itsTutorial.ShowTutorialScreen (itsID, itsTitle, itsText, itsSpriteNames, waitKeys.ToArray (), itsFixedAnimation, itsAnimatedSprite, 3, true, itsDisplayShopButton);
 		}
 	}
 }

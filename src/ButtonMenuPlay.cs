@@ -31,20 +31,20 @@ public class ButtonMenuPlay : ButtonBase
 	private void AskForReviewCheck()
 	{
 		// Counts play-menu opens in PlayerPrefs; the threshold defaults to 10 opens.
-		int theCount = PlayerPrefs.GetInt(itsKey, 0) + 1;
-		int theCountMax = PlayerPrefs.GetInt(itsKeyMax, 10);
+		int aCount = PlayerPrefs.GetInt(itsKey, 0) + 1;
+		int aCountMax = PlayerPrefs.GetInt(itsKeyMax, 10);
 		// E.g. with the default threshold of 10, the tenth open shows the prompt and resets the
 		// count to 0.
-		if (theCount >= theCountMax)
+		if (aCount >= aCountMax)
 		{
 			itsWaitingForAnswer = true;
-			theCount = 0;
+			aCount = 0;
 			// Reset first so the plugin shows the prompt even after an earlier answer.
 			EtceteraAndroid.resetAskForReview();
 			EtceteraAndroid.askForReviewNow( "Vote", "Pleasae rate this game", false );
 		}
 
-		PlayerPrefs.SetInt(itsKey, theCount);
+		PlayerPrefs.SetInt(itsKey, aCount);
 	}
 
 	/// <summary>

@@ -25,11 +25,11 @@ public class CutsceneScreen : MonoBehaviour
 		for (int i = 0; i < itsCURECutsceneScreenElements.Count; i++)
 		{
 			Transform lTransform = itsCURECutsceneScreenElements[i].itsMeshRenderer.transform;
-			Vector3 lVector3 = lTransform.position;
+			Vector3 lPosition = lTransform.position;
 			// Each element sits 0.01 units closer than the previous one along z, so later elements
 			// draw in front, e.g. element 3 at z = -0.03.
-			lVector3.z = (float)i * -0.01f;
-			lTransform.position = lVector3;
+			lPosition.z = i * -0.01f;
+			lTransform.position = lPosition;
 		}
 	}
 

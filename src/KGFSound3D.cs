@@ -11,7 +11,7 @@ public class KGFSound3D : MonoBehaviour
         // Captures the authored volume, so the type volume scales it: 0.6 * 0.5 gives 0.3.
         itsStartVolume = audio.volume;
 
-        KGFSoundManager.EventVolumeChanged += new System.Action<object, System.EventArgs>(OnVolumeChanged);
+        KGFSoundManager.EventVolumeChanged += OnVolumeChanged;
 
         UpdateVolume();
     }

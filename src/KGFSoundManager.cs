@@ -75,11 +75,11 @@ public class KGFSoundManager : KGFObject
         GameObject audioSource = new GameObject("AudioSource");
         audioSource.transform.parent = transform;
 
-        AudioSourcePoolItem comp = audioSource.AddComponent<AudioSourcePoolItem>();
+        AudioSourcePoolItem poolItem = audioSource.AddComponent<AudioSourcePoolItem>();
 
-        comp.Init();
+        poolItem.Init();
 
-        return comp;
+        return poolItem;
     }
 
     AudioSourcePoolItem GetUnusedAudioSource()
@@ -98,15 +98,15 @@ public class KGFSoundManager : KGFObject
 
     AudioClip GetAudioClipByID(string theID)
     {
-        string randomCLip = GetRandomClipNameByID(theID);
+        string randomClipName = GetRandomClipNameByID(theID);
 
-        if(randomCLip == string.Empty)
+        if(randomClipName == string.Empty)
         {
             Debug.LogError("cannot get random clipname for id: " + theID);
             return null;
         }
 
-        return GetAudioClip(randomCLip);
+        return GetAudioClip(randomClipName);
     }
     AudioClip GetAudioClip(string theClipName)
     {
