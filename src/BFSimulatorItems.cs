@@ -42,7 +42,7 @@ public class BFSimulatorItems : KGFObject
 			int aCountUnlocked = 0;
 			foreach (BFItem aBest in itsItemsBest)
 			{
-				if (!(aBest.itsNeedsFightTutorialsFinished && !itsSimulatorEnemies.GetIsTutorialsFinished()) && !(aBest.itsNeedsMainTutorialsFinished && !itsGUI.itsTutorial.GetIsEndOfTutorialsReached()))
+				if (GetIsBestItemUnlocked(aBest))
 				{
 					aCountUnlocked++;
 				}
@@ -58,12 +58,7 @@ public class BFSimulatorItems : KGFObject
 			{
 				r = UnityEngine.Random.Range(0, itsItemsBest.Length);
 
-				if (itsItemsBest[r].itsNeedsFightTutorialsFinished && !itsSimulatorEnemies.GetIsTutorialsFinished())
-				{
-					continue;
-				}
-
-				if (itsItemsBest[r].itsNeedsMainTutorialsFinished && !itsGUI.itsTutorial.GetIsEndOfTutorialsReached())
+				if (!GetIsBestItemUnlocked(itsItemsBest[r]))
 				{
 					continue;
 				}
@@ -292,6 +287,18 @@ public class BFSimulatorItems : KGFObject
 
 		itsSimulatorEnemies = KGFAccessor.GetObject<BFSimulatorEnemies>();
 		itsGUI = KGFAccessor.GetObject<BFGUI>();
+	}
+
+	/// <summary>
+	/// A best item may need the fight tutorials or the main tutorials finished first.
+	/// </summary>
+	private bool GetIsBestItemUnlocked(BFItem theItem)
+	{
+		if (theItem.itsNeedsFightTutorialsFinished && !itsSimulatorEnemies.GetIsTutorialsFinished())
+		{
+			return false;
+		}
+		return !(theItem.itsNeedsMainTutorialsFinished && !itsGUI.itsTutorial.GetIsEndOfTutorialsReached());
 	}
 
 	/// <summary>
